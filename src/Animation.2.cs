@@ -27,6 +27,8 @@ public enum AnimationStyle
   Default,
   /// <summary>Animate location changes.</summary>
   AnimateLocations,
+  /// <summary>Slide the viewport into place while fading the diagram in.</summary>
+  CenteringAndFade,
   /// <summary>No animations.</summary>
   None
 }

@@ -172,7 +172,7 @@ namespace Northwoods.Go
             // Only the default animation, during the initial animation in the default style,
             // switches to EaseOutExpo. A manager duration of exactly 600 is stretched to 900 here,
             // while an explicit Duration on this animation still wins.
-            if (am._InitialAnimationOngoing && (am._InitialAnimationStyle == InitialAnimationStyle.Default) && (this == am.DefaultAnimation))
+            if (am._InitialAnimationOngoing && (am._InitialAnimationStyle == AnimationStyle.Default) && (this == am.DefaultAnimation))
             {
                 // this._Easing is set by user, therefore change only if initial animation
                 // AND default animation to which it is assigned. (AnimationManager constructor)

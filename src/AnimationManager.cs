@@ -362,7 +362,7 @@ namespace Northwoods.Go
 
             animation.DoCompletion(true);
             animation._ObjectsToAnimate.Clear();
-            animation.ClearState();
+            animation.ClearState(_Diagram);
 
 
             if (stopsAllAnimations)

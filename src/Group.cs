@@ -454,7 +454,7 @@ namespace Northwoods.Go
             {
                 // Remeasures the placeholder when there is one, since that is the element sized
                 // around the members.
-                GraphObject obj = _Placeholder ?? this;
+                GraphObject obj = (GraphObject)_Placeholder ?? this;
                 obj.InvalidateMeasure(false);
             }
         }
@@ -493,7 +493,7 @@ namespace Northwoods.Go
             if (part is Link && !ComputesBoundsIncludingLinks) { }
             else
             {
-                GraphObject obj = _Placeholder ?? this;
+                GraphObject obj = (GraphObject)_Placeholder ?? this;
                 obj.InvalidateMeasure(false);
             }
         }

@@ -50,6 +50,9 @@ namespace Northwoods.Go.WinForms
 
     internal ContextGdiPlus Context;
 
+    // Mono's Control has no DeviceDpi, so the screen's DPI is read from a Graphics of this control.
+    private new int DeviceDpi { get { using var g = CreateGraphics(); return (int)Math.Round(g.DpiX); } }
+
     /// <summary>
     /// DiagramInit creates the scroll bars before LayoutScrollBars so they can be measured. It sets
     /// the context last, once BackColor is settled.

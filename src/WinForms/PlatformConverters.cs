@@ -34,7 +34,7 @@ internal static class PlatformConverters
   /// <summary>
   /// A static functions to convert a string to a System.Drawing.Color object.
   /// </summary>
-  public static System.Drawing.Color StringToSDColor(string colorStr)
+  public static System.Drawing.Color StringToSDColor(this string colorStr)
   {
     Colors._ColorToRgba(colorStr);
     return System.Drawing.Color.FromArgb((int)(Colors._RGBA.A*255),

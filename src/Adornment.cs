@@ -1,0 +1,7 @@
+namespace Northwoods.Go
+{
+    public partial class Adornment : Part
+    {
+        public GraphObject AdornedElement { get; }
+    }
+}

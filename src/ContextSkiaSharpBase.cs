@@ -1,0 +1,7 @@
+namespace Northwoods.Go
+{
+    internal partial class ContextSkiaSharpBase
+    {
+        public static Size MeasureText(string str, Font font) { throw new NotImplementedException(); }
+    }
+}

@@ -1,0 +1,13 @@
+namespace Northwoods.Go
+{
+    public partial class Diagram
+    {
+        internal bool _AnyLayoutInvalid;
+        internal bool _UseGroupExternalLinkCache;
+        internal bool IsCollapsingExpanding { get; set; }
+        internal bool IsUpdatingModel { get; set; }
+        public Layout Layout { get; }
+        internal void AddCollapsedNode(Node node, Node rootNode) { throw new NotImplementedException(); }
+        internal void AddExpandedNode(Node node, Node rootNode) { throw new NotImplementedException(); }
+    }
+}

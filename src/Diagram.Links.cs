@@ -1,0 +1,8 @@
+namespace Northwoods.Go
+{
+    public partial class Diagram
+    {
+        internal HashSet<LinkBundle> _InvalidLinkBundles;
+        internal HashSet<Link> LoadedRouteLinks { get; }
+    }
+}

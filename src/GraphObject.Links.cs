@@ -1,0 +1,7 @@
+namespace Northwoods.Go
+{
+    public partial class GraphObject
+    {
+        public string PortId { get; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Northwoods.Go
+{
+    public enum ImageStretch
+    {
+        Fill,
+        None,
+        Uniform,
+        UniformToFill
+    }
+}

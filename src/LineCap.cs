@@ -1,0 +1,9 @@
+namespace Northwoods.Go
+{
+    public enum LineCap
+    {
+        Butt,
+        Round,
+        Square
+    }
+}

@@ -1,0 +1,9 @@
+namespace Northwoods.Go
+{
+    public enum LineJoin
+    {
+        Bevel,
+        Miter,
+        Round
+    }
+}

@@ -1,0 +1,9 @@
+namespace Northwoods.Go.Models
+{
+    public enum ChangeType
+    {
+        Insert,
+        Property,
+        Remove
+    }
+}

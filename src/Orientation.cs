@@ -1,0 +1,7 @@
+namespace Northwoods.Go
+{
+    public enum Orientation
+    {
+        
+    }
+}

@@ -1,0 +1,7 @@
+namespace Northwoods.Go.PanelLayouts
+{
+    public sealed partial class PanelLayoutTableRow : PanelLayout
+    {
+        public static readonly PanelLayoutTableRow Instance;
+    }
+}

@@ -1,0 +1,8 @@
+namespace Northwoods.Go
+{
+    public enum PortSpreading
+    {
+        Evenly,
+        Packed
+    }
+}

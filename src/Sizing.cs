@@ -1,0 +1,9 @@
+namespace Northwoods.Go
+{
+    public enum Sizing
+    {
+        Default,
+        Fixed,
+        None
+    }
+}

@@ -1,0 +1,11 @@
+namespace Northwoods.Go
+{
+    public enum Stretch
+    {
+        Default,
+        Fill,
+        Horizontal,
+        None,
+        Vertical
+    }
+}

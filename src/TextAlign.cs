@@ -1,0 +1,11 @@
+namespace Northwoods.Go
+{
+    public enum TextAlign
+    {
+        Center,
+        End,
+        Left,
+        Right,
+        Start
+    }
+}

@@ -1,0 +1,9 @@
+namespace Northwoods.Go.Tools
+{
+    public enum TextEditingAccept
+    {
+        Enter,
+        LostFocus,
+        Tab
+    }
+}

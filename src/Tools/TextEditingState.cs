@@ -1,0 +1,7 @@
+namespace Northwoods.Go.Tools
+{
+    public enum TextEditingState
+    {
+        Invalid
+    }
+}

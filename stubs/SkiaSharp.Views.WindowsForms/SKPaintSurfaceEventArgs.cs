@@ -1,0 +1,17 @@
+// Stand-in for the SkiaSharp.Views.WindowsForms package's SKPaintSurfaceEventArgs, which is not served here.
+using System;
+
+namespace SkiaSharp.Views.Desktop
+{
+  public class SKPaintSurfaceEventArgs : EventArgs
+  {
+    public SKPaintSurfaceEventArgs(SKSurface surface, SKImageInfo info)
+    {
+      Surface = surface;
+      Info = info;
+    }
+
+    public SKSurface Surface { get; }
+    public SKImageInfo Info { get; }
+  }
+}
