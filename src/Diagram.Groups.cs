@@ -2,6 +2,7 @@ namespace Northwoods.Go
 {
     public partial class Diagram
     {
+        internal void LayoutDiagram(bool initial) { throw new NotImplementedException(); }
         internal bool _AnyLayoutInvalid;
         internal bool _UseGroupExternalLinkCache;
         internal bool IsCollapsingExpanding { get; set; }

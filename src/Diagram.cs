@@ -51,7 +51,7 @@ namespace Northwoods.Go
         public bool HasHorizontalScrollbar { get; }
         public bool HasVerticalScrollbar { get; }
         public bool IsEnabled { get; }
-        public bool IsInitialLayoutCompleted { get; }
+        public bool IsInitialLayoutCompleted { get; internal set; }
         public bool SkipsModelSourceBindings { get; set; }
         public bool SkipsUndoManager { get; set; }
         public double Opacity { get; set; }
