@@ -1,7 +1,23 @@
 namespace Northwoods.Go
 {
+    /// <summary>
+    /// An Adornment is a temporary part that decorates another element, such as the rectangle around a selected part.
+    /// </summary>
     public partial class Adornment : Part
     {
-        public GraphObject AdornedElement { get; }
+        /// <summary>Creates an adornment with the default panel layout, in the "Adornment" layer.</summary>
+        public Adornment()
+        {
+            LayerName = "Adornment";
+        }
+
+        /// <summary>Creates an adornment with the panel layout of the given name, in the "Adornment" layer.</summary>
+        public Adornment(string type) : base(type)
+        {
+            LayerName = "Adornment";
+        }
+
+        /// <summary>Gets the element that this adornment decorates.</summary>
+        public GraphObject AdornedElement { get; internal set; }
     }
 }

@@ -1,10 +1,28 @@
 namespace Northwoods.Go
 {
+    /// <summary>
+    /// What fills or strokes an element: a colour string (held as a <see cref="SolidPaint"/>) or a gradient <see cref="Paint"/>.
+    /// </summary>
+    [TypeConverter(typeof(BrushTypeConverter))]
+    [JsonConverter(typeof(BrushJsonConverter))]
     public partial class Brush
     {
-        public Brush(Paint paint) { }
-        public Brush(string color) { }
+        /// <summary>Creates a brush with the given paint.</summary>
+        public Brush(Paint paint) { Paint = paint; }
+
+        /// <summary>Creates a solid brush of a CSS colour string; a null colour gives a brush with no paint.</summary>
+        public Brush(string color) { Paint = SolidPaint.Create(color); }
+
+        /// <summary>The paint of this brush (null when it paints nothing).</summary>
         public Paint Paint { get; }
-        public static bool IsValidColor(string color) { throw new NotImplementedException(); }
+
+        /// <summary>The colour string of a solid brush, otherwise null.</summary>
+        public string Color { get { return (Paint as SolidPaint)?.Color; } }
+
+        /// <summary>True if the string is a CSS colour that the library can parse.</summary>
+        public static bool IsValidColor(string color) { return Colors._TryParse(color, out _); }
+
+        /// <inheritdoc />
+        public override string ToString() { return "Brush(" + (Paint?.ToString() ?? "null") + ")"; }
     }
 }

@@ -282,6 +282,7 @@ namespace Northwoods.Go
       // Saved before notifying, so Pictures that take this element later still get their error
       // callback through the Element setter.
       img._SavedErrorEvent = e;
+      img.IsComplete = true;
 
       if (img._Diagrams == null) return;
 

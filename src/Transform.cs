@@ -1,19 +1,110 @@
 namespace Northwoods.Go
 {
+    /// <summary>
+    /// A 2D affine matrix: a point (x, y) maps to (M11*x + M21*y + Dx, M12*x + M22*y + Dy).
+    /// Rotate, Scale and Translate multiply onto the right, so they apply before the existing transform.
+    /// </summary>
     public partial class Transform
     {
-        public Transform() { }
-        public double Dx { get; set; }
-        public double Dy { get; set; }
+        /// <summary>Creates an identity transform.</summary>
+        public Transform() { Reset(); }
+
+        #region properties
+        /// <summary>The x scale / rotation component.</summary>
         public double M11 { get; set; }
+        /// <summary>The y skew / rotation component.</summary>
         public double M12 { get; set; }
+        /// <summary>The x skew / rotation component.</summary>
         public double M21 { get; set; }
+        /// <summary>The y scale / rotation component.</summary>
         public double M22 { get; set; }
-        public Point TransformPoint(Point p) { throw new NotImplementedException(); }
-        public Rect TransformRect(Rect r) { throw new NotImplementedException(); }
-        public void Rotate(double angle) { throw new NotImplementedException(); }
-        public void Scale(double x, double y) { throw new NotImplementedException(); }
-        public void Set(double m11, double m12, double m21, double m22, double dx, double dy) { throw new NotImplementedException(); }
-        public void Translate(double x, double y) { throw new NotImplementedException(); }
+        /// <summary>The x translation.</summary>
+        public double Dx { get; set; }
+        /// <summary>The y translation.</summary>
+        public double Dy { get; set; }
+        #endregion
+
+        #region methods
+        /// <summary>Sets all six values.</summary>
+        public void Set(double m11, double m12, double m21, double m22, double dx, double dy)
+        {
+            M11 = m11; M12 = m12; M21 = m21; M22 = m22; Dx = dx; Dy = dy;
+        }
+
+        /// <summary>Makes this the identity transform.</summary>
+        public void Reset() { Set(1, 0, 0, 1, 0, 0); }
+
+        /// <summary>Multiplies t onto the right of this transform, so t applies first.</summary>
+        public void Multiply(Transform t)
+        {
+            Set(M11 * t.M11 + M21 * t.M12,
+                M12 * t.M11 + M22 * t.M12,
+                M11 * t.M21 + M21 * t.M22,
+                M12 * t.M21 + M22 * t.M22,
+                M11 * t.Dx + M21 * t.Dy + Dx,
+                M12 * t.Dx + M22 * t.Dy + Dy);
+        }
+
+        /// <summary>Turns this transform into its inverse (left unchanged if it cannot be inverted).</summary>
+        public void Invert()
+        {
+            double det = M11 * M22 - M12 * M21;
+            if (det == 0 || !Util.IsFinite(det)) return;
+            double i11 = M22 / det;
+            double i12 = -M12 / det;
+            double i21 = -M21 / det;
+            double i22 = M11 / det;
+            double idx = -(i11 * Dx + i21 * Dy);
+            double idy = -(i12 * Dx + i22 * Dy);
+            Set(i11, i12, i21, i22, idx, idy);
+        }
+
+        /// <summary>Rotates by angle degrees (clockwise, since Y grows downward).</summary>
+        public void Rotate(double angle)
+        {
+            if (angle == 0) return;
+            double r = angle * Math.PI / 180;
+            double c = Math.Cos(r);
+            double s = Math.Sin(r);
+            // Exact values at the right angles keep the corners of rotated rectangles exact.
+            if (angle % 90 == 0) { c = Math.Round(c); s = Math.Round(s); }
+            double n11 = M11 * c + M21 * s;
+            double n12 = M12 * c + M22 * s;
+            double n21 = -M11 * s + M21 * c;
+            double n22 = -M12 * s + M22 * c;
+            M11 = n11; M12 = n12; M21 = n21; M22 = n22;
+        }
+
+        /// <summary>Scales by x horizontally and y vertically.</summary>
+        public void Scale(double x, double y)
+        {
+            M11 *= x; M12 *= x;
+            M21 *= y; M22 *= y;
+        }
+
+        /// <summary>Translates by x and y.</summary>
+        public void Translate(double x, double y)
+        {
+            Dx += M11 * x + M21 * y;
+            Dy += M12 * x + M22 * y;
+        }
+
+        /// <summary>Returns the point p transformed.</summary>
+        public Point TransformPoint(Point p)
+        {
+            return new Point(M11 * p.X + M21 * p.Y + Dx, M12 * p.X + M22 * p.Y + Dy);
+        }
+
+        /// <summary>Returns the bounds of the rectangle's four transformed corners.</summary>
+        public Rect TransformRect(Rect r)
+        {
+            var p1 = TransformPoint(new Point(r.X, r.Y));
+            var b = new Rect(p1.X, p1.Y, 0, 0);
+            b = b.UnionNoCheck(M11 * (r.X + r.Width) + M21 * r.Y + Dx, M12 * (r.X + r.Width) + M22 * r.Y + Dy, 0, 0);
+            b = b.UnionNoCheck(M11 * r.X + M21 * (r.Y + r.Height) + Dx, M12 * r.X + M22 * (r.Y + r.Height) + Dy, 0, 0);
+            b = b.UnionNoCheck(M11 * (r.X + r.Width) + M21 * (r.Y + r.Height) + Dx, M12 * (r.X + r.Width) + M22 * (r.Y + r.Height) + Dy, 0, 0);
+            return b;
+        }
+        #endregion
     }
 }

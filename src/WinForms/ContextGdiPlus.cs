@@ -359,6 +359,8 @@ namespace Northwoods.Go.WinForms {
 
     public void DrawImage(ImageElement pictureElement, double sx, double sy, double? sw, double? sh, double? dx, double? dy, double? dw, double? dh) {
       var p = pictureElement;
+      var img = ImageConversions.GetPlatformImage(p);
+      if (img == null) return;
       var src = new RectangleF((float)sx, (float)sy, (float)sw.Value, (float)sh.Value);
       var topLeft = new PointF((float)dx.Value, (float)dy.Value);
       // The three points are top-left, top-right and bottom-left, the form DrawImage takes for a
@@ -367,7 +369,7 @@ namespace Northwoods.Go.WinForms {
       var bottomLeft = new PointF((float)dx.Value, (float)(dy + dh).Value);
       var dest = new[] { topLeft, right, bottomLeft };
       if (_GlobalAlpha == 1.0) {
-        Graphics.DrawImage(p.PlatformImage, dest, src, GraphicsUnit.Pixel);
+        Graphics.DrawImage(img, dest, src, GraphicsUnit.Pixel);
       }
       else {
         // Matrix33 scales the alpha channel, giving images the same global alpha as fills and
@@ -375,7 +377,7 @@ namespace Northwoods.Go.WinForms {
         var cm = new ColorMatrix() { Matrix33 = (float)_GlobalAlpha };
         using (var attr = new ImageAttributes()) {
           attr.SetColorMatrix(cm);
-          Graphics.DrawImage(p.PlatformImage, dest, src, GraphicsUnit.Pixel, attr);
+          Graphics.DrawImage(img, dest, src, GraphicsUnit.Pixel, attr);
         }
       }
     }

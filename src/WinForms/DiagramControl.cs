@@ -612,6 +612,7 @@ namespace Northwoods.Go.WinForms
                 Keys.Down => "ARROWDOWN",
                 Keys.Left => "ARROWLEFT",
                 Keys.Right => "ARROWRIGHT",
+                Keys.PageUp => "PAGEUP",
                 Keys.PageDown => "PAGEDOWN",
                 Keys.Space => " ",
                 Keys.Subtract or Keys.OemMinus => "-",
@@ -812,12 +813,12 @@ namespace Northwoods.Go.WinForms
             var oPos = Diagram.Position;
             var normalX = Diagram.TransformDocToView(oPos).X;
             // When the diagram position gives NaN, fall back to a content edge so the comparisons
-            // below stay defined. Note that X falls back to oY and Y falls back to oX.
+            // below stay defined.
             if (double.IsNaN(normalX))
-                normalX = oY;
+                normalX = oX;
             var normalY = Diagram.TransformDocToView(oPos).Y;
             if (double.IsNaN(normalY))
-                normalY = oX;
+                normalY = oY;
 
             var cs = ClientSize;
             if (cs.Width < 0) cs.Width = 0;

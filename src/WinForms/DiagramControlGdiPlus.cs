@@ -662,6 +662,7 @@ namespace Northwoods.Go.WinForms
         case Keys.Down: kkey = "ARROWDOWN"; break;
         case Keys.Left: kkey = "ARROWLEFT"; break;
         case Keys.Right: kkey = "ARROWRIGHT"; break;
+        case Keys.PageUp: kkey = "PAGEUP"; break;
         case Keys.PageDown: kkey = "PAGEDOWN"; break;
         case Keys.Space: kkey = " "; break;
         case Keys.Subtract: case Keys.OemMinus: kkey = "-"; break;
@@ -869,9 +870,9 @@ namespace Northwoods.Go.WinForms
 
       Point p0 = Diagram.Position;
       double ow = Diagram.TransformDocToView(p0).X;
-      if (double.IsNaN(ow)) ow = th;
+      if (double.IsNaN(ow)) ow = tw;
       double oh = Diagram.TransformDocToView(p0).Y;
-      if (double.IsNaN(oh)) oh = tw;
+      if (double.IsNaN(oh)) oh = th;
 
       // first, assume we don't need scroll bars and can use the whole client area
       System.Drawing.Size clientSize = ClientSize;
