@@ -401,6 +401,14 @@ namespace Northwoods.Go
             _Uid = ++_NextUid;
             _AllDiagrams[_Uid] = this;
             _TextInfo = new WinFormsTextInfo();
+            // an update asked for before the handle existed, or queued on a handle that was
+            // recreated since, is queued again on the new handle
+            control.HandleCreated += (sender, e) =>
+            {
+                if (!_UpdateQueued) return;
+                _UpdateQueued = false;
+                RequestUpdate();
+            };
             control.GotFocus += (sender, e) => RaiseDiagramEvent(DiagramEventName.GainedFocus);
             control.LostFocus += (sender, e) => RaiseDiagramEvent(DiagramEventName.LostFocus);
         }

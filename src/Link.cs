@@ -15,6 +15,8 @@ namespace Northwoods.Go
         internal static double _EndSegmentStep = 8;
         // the distance between the middles of neighbouring links of a bundle
         internal static double _BundleSpacing = 16;
+        // how many straight segments draw the curve of a bundled link
+        internal const int _CurveSegments = 8;
         // the end segment length when neither the link nor its port gives one
         internal static double _DefaultEndSegmentLength = 10;
 
@@ -341,7 +343,16 @@ namespace Northwoods.Go
             var pts = new List<Point> { f.P, fa };
             if (!ortho)
             {
-                if (bent) pts.Add(mid);
+                // a bundled link curves through mid: a quadratic Bezier from fa to tb, in short segments
+                if (bent)
+                {
+                    Point q = new Point(2 * mid.X - (fa.X + tb.X) / 2, 2 * mid.Y - (fa.Y + tb.Y) / 2);
+                    for (int i = 1; i < _CurveSegments; i++)
+                    {
+                        double u = (double)i / _CurveSegments, v = 1 - u;
+                        pts.Add(new Point(v * v * fa.X + 2 * u * v * q.X + u * u * tb.X, v * v * fa.Y + 2 * u * v * q.Y + u * u * tb.Y));
+                    }
+                }
             }
             else
             {

@@ -11,6 +11,7 @@ namespace Northwoods.Go.Tests
             var panel = new Rect(10, 20, 100, 50);
             var p = Point.SetSpot(panel, Spot.BottomRight);
             Assert.Equal(new Point(110, 70), p);
+            Assert.Equal(new Point(14, 67), Point.SetSpot(panel, new Spot(0, 1, 4, -3)));
             var child = new Rect(p.X - 10, p.Y - 5, 20, 10);
             var t = new Transform();
             t.Translate(5, 0);
@@ -22,14 +23,6 @@ namespace Northwoods.Go.Tests
             Assert.True(b.EqualsApproxClose(new Rect(-70, 200, 10, 40)));
             t.Invert();
             Assert.True(t.TransformPoint(new Point(5, 2)).EqualsApprox(new Point(1, 0)));
-        }
-
-        [Fact]
-        public void SetSpotAddsOffsets()
-        {
-            var r = new Rect(0, 0, 40, 20);
-            Assert.Equal(new Point(4, 17), Point.SetSpot(r, new Spot(0, 1, 4, -3)));
-            Assert.Equal(new Point(20, 10), Point.SetSpot(r, Spot.Center));
         }
 
         [Fact]

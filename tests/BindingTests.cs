@@ -59,8 +59,13 @@ namespace Northwoods.Go.Tests
                 Assert.True(c.R > 200 && c.G < 60 && c.B < 60);
             }
 
-            // the edited text goes back into the data
-            text.Text = "Beta";
+            // the text edited in place goes back into the data
+            var tool = diagram.ToolManager.TextEditingTool;
+            tool.TextBlock = text;
+            diagram.CurrentTool = tool;
+            tool.Editor.Text = "Beta";
+            tool.AcceptText(Northwoods.Go.Tools.TextEditingAccept.Enter);
+            Assert.Equal("Beta", text.Text);
             Assert.Equal("Beta", item.Name);
             // one-way bindings write nothing back
             shape.Fill = new Brush("blue");

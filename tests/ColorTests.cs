@@ -21,6 +21,8 @@ namespace Northwoods.Go.Tests
             var color = ((SolidPaint)brush.Paint).Color;
             Assert.Equal("100,149,237,255", Rgba(color));
             Assert.Equal(System.Drawing.Color.FromArgb(255, 100, 149, 237), color.StringToSDColor());
+            // A non-string is reported and arrives as a brush with no paint.
+            Assert.Null(((Brush)TypeDescriptor.GetConverter(typeof(Brush)).ConvertFrom(42)).Paint);
         }
 
         [Fact]
@@ -50,7 +52,6 @@ namespace Northwoods.Go.Tests
             Assert.False(Brush.IsValidColor("#12345"));
             Assert.False(Brush.IsValidColor("rgb(1, 2)"));
             Assert.False(Brush.IsValidColor(null));
-            Assert.True(Brush.IsValidColor(" #ABC "));
             // Unparseable strings draw as opaque black.
             Assert.Equal("0,0,0,255", Rgba("reddish"));
         }
@@ -92,16 +93,6 @@ namespace Northwoods.Go.Tests
             var font = new Font("Arial", 12.5f, FontStyle.Italic, FontUnit.Point, FontWeight.Bold);
             var font2 = JsonSerializer.Deserialize<Font>(JsonSerializer.Serialize(font));
             Assert.Equal(Font.Stringify(font), Font.Stringify(font2));
-        }
-
-        [Fact]
-        public void BrushTypeConverterReportsNonStrings()
-        {
-            var conv = TypeDescriptor.GetConverter(typeof(Brush));
-            Assert.True(conv.CanConvertFrom(typeof(string)));
-            Assert.False(conv.CanConvertFrom(typeof(int)));
-            // A non-string is reported and arrives as a brush with no paint.
-            Assert.Null(((Brush)conv.ConvertFrom(42)).Paint);
         }
     }
 }

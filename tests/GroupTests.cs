@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Northwoods.Go.WinForms;
 using Xunit;
 
@@ -54,7 +55,13 @@ namespace Northwoods.Go.Tests
             diagram.DoUpdate(true);
             Assert.True(a.IsVisible() && b.IsVisible());
             Assert.True(group.IsSubGraphExpanded);
-            Assert.Equal(new[] { DiagramEventName.SubGraphCollapsed, DiagramEventName.SubGraphExpanded }, events);
+            Assert.Equal(new[] { DiagramEventName.SubGraphCollapsed, DiagramEventName.SubGraphExpanded }, events.ToArray());
+
+            // moving the group moves its members
+            group.Move(group.Position.Offset(50, 0));
+            diagram.DoUpdate(true);
+            Assert.Equal(150, b.Location.X, 3);
+            Assert.Equal(b.ActualBounds.Right + 10, group.Placeholder.GetDocumentBounds().Right, 3);
         }
 
         [Fact]
@@ -81,6 +88,55 @@ namespace Northwoods.Go.Tests
             diagram.Add(inner);
             inner.ContainingGroup = group;
             Assert.False(diagram.CommandHandler.IsValidMember(inner, group));
+
+            // removing the group removes its members, but not the refused part
+            diagram.Remove(group);
+            Assert.Null(a.Diagram);
+            Assert.Null(inner.Diagram);
+            Assert.Same(diagram, b.Diagram);
+        }
+
+        [Fact]
+        public void LinkToCollapsedMemberEndsOnGroup()
+        {
+            var diagram = new Diagram();
+            var group = new Group("Table").Add(new TextBlock { Text = "Group", Row = 0 }, new Placeholder { Row = 1, Padding = new Margin(10) });
+            var a = MakeNode(0, 0);
+            var outside = MakeNode(300, 0);
+            diagram.Add(group);
+            diagram.Add(a);
+            diagram.Add(outside);
+            a.ContainingGroup = group;
+            var link = new Link { FromNode = outside, ToNode = a };
+            link.Add(new Shape());
+            diagram.Add(link);
+            diagram.DoUpdate(true);
+            Assert.Equal(new Link[] { link }, group.FindExternalLinksConnected());
+            Assert.Equal(new Node[] { outside }, group.FindExternalNodesConnected());
+            Assert.Equal(new Part[] { a }, group.FindSubGraphParts());
+
+            group.CollapseSubGraph();
+            diagram.DoUpdate(true);
+            Rect gb = group.ActualBounds;
+            Point end = link.Points.Last();
+            Assert.True(Rect.Contains(gb.X - 1, gb.Y - 1, gb.Width + 2, gb.Height + 2, end.X, end.Y));
+            Assert.False(Rect.Contains(gb.X + 1, gb.Y + 1, gb.Width - 2, gb.Height - 2, end.X, end.Y));
+        }
+
+        [Fact]
+        public void CanUngroupNeedsUngroupableAndAllowUngroup()
+        {
+            var diagram = new Diagram();
+            var group = MakeGroup();
+            diagram.Add(group);
+            Assert.False(group.CanUngroup());
+            group.Ungroupable = true;
+            Assert.True(group.CanUngroup());
+            group.Layer.AllowUngroup = false;
+            Assert.False(group.CanUngroup());
+            group.Layer.AllowUngroup = true;
+            diagram.AllowUngroup = false;
+            Assert.False(group.CanUngroup());
         }
 
         [Fact]

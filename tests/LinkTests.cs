@@ -63,6 +63,33 @@ namespace Northwoods.Go.Tests
             Assert.Equal(120, lb.X + lb.Width / 2, 6);
             Assert.Equal(70, lb.Y + lb.Height / 2, 6);
             Assert.True(link.ActualBounds.Contains(pts.First()) && link.ActualBounds.Contains(pts.Last()));
+            // an unknown arrowhead name is refused
+            arrow.ToArrow = "Bogus";
+            Assert.Equal("Standard", arrow.ToArrow);
+        }
+
+        // J9: a link's port ids pick the elements it connects; FindLinksConnected(pid) finds it by them
+        [Fact]
+        public void PortIdsChooseTheConnectedElements()
+        {
+            var diagram = new Diagram();
+            var a = new Node();
+            var input = new Shape { Width = 40, Height = 40, StrokeWidth = 0, PortId = "in", Position = new Point(0, 0) };
+            var output = new Shape { Width = 20, Height = 20, StrokeWidth = 0, PortId = "out", Position = new Point(60, 10) };
+            a.Add(input, output);
+            a.Position = new Point(0, 0);
+            diagram.Add(a);
+            var b = MakeNode(diagram, 200, 0);
+            var link = MakeLink(diagram, a, b);
+            link.FromPortId = "out";
+            diagram.DoUpdate(true);
+
+            Assert.Same(output, link.FromPort);
+            Assert.Same(b, link.ToPort);
+            Assert.Equal(new Point(80, 20), link.Points.First());
+            Assert.Contains(link, a.FindLinksConnected("out"));
+            Assert.Empty(a.FindLinksConnected("in"));
+            Assert.Same(a, a.Port);
         }
 
         // J9: moving a node reroutes its links to the node's new place
@@ -96,12 +123,13 @@ namespace Northwoods.Go.Tests
             diagram.DoUpdate(true);
             Assert.Same(l1._Bundle, l2._Bundle);
 
+            // each curves through a point 8 to one side of the middle of the straight line y = 20
             var p1 = l1.Points.ToList();
             var p2 = l2.Points.ToList();
-            Assert.Equal(3, p1.Count);
-            Assert.Equal(3, p2.Count);
-            // the middles lie on opposite sides of the straight line y = 20
-            Assert.True((p1[1].Y - 20) * (p2[1].Y - 20) < 0);
+            Assert.Equal(9, p1.Count);
+            Assert.Equal(9, p2.Count);
+            Assert.Equal(new Point(120, 12), p1[4]);
+            Assert.Equal(new Point(120, 28), p2[4]);
 
             // removing one link leaves the other straight
             diagram.Remove(l2);

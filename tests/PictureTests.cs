@@ -35,15 +35,13 @@ namespace Northwoods.Go.Tests
         private static Part PicturePart(Picture pic) { var p = new Part(); p.Add(pic); return p; }
 
         // Draws a diagram holding one Picture at the origin, at scale 1 on white.
-        private static SKBitmap Render(Picture pic, out Diagram d)
+        private static SKBitmap Render(Picture pic)
         {
-            d = new Diagram();
+            var d = new Diagram();
             d.Add(PicturePart(pic));
             using var img = d.MakeImage(new ImageDataProperties { Scale = 1, Padding = new Margin(0), Background = "white", Position = new Point(0, 0), Size = new Size(40, 40) });
             return SKBitmap.FromImage(img);
         }
-
-        private static SKBitmap Render(Picture pic) => Render(pic, out _);
 
         // The job as the example joins it: a Picture in a part in each kind of control; the GDI+
         // control draws an SVG file, the SkiaSharp control a PNG file.

@@ -24,7 +24,7 @@ namespace Northwoods.Go.Tools
         private Point _StartPoint;
         // The element under the dragged parts, for MouseDragEnter and MouseDragLeave.
         private GraphObject _DragOverObject;
-        // The other diagram under the pointer during a drag-out.
+        // The other diagram that the drag-out last entered, if it takes drops.
         private Diagram _DropDiagram;
 
         // The grid cell size used when GridSnapCellSize is not real.
@@ -289,11 +289,12 @@ namespace Northwoods.Go.Tools
             // the spot's point in the part, relative to the part's location
             double sx = 0, sy = 0;
             var b = part.ActualBounds;
+            var pos = part.Position;
             var cur = part.Location;
-            if (b.IsReal() && cur.IsReal())
+            if (b.IsReal() && pos.IsReal() && cur.IsReal())
             {
-                sx = b.X + spot.X * b.Width + spot.OffsetX - cur.X;
-                sy = b.Y + spot.Y * b.Height + spot.OffsetY - cur.Y;
+                sx = pos.X + spot.X * b.Width + spot.OffsetX - cur.X;
+                sy = pos.Y + spot.Y * b.Height + spot.OffsetY - cur.Y;
             }
             // the spot's point in a cell, relative to the cell's corner
             var cx = spot.X * cell.Width + spot.OffsetX;
@@ -335,36 +336,35 @@ namespace Northwoods.Go.Tools
             _CurrentDiagram = diagram;
             _Source = _CurrentPart;
             var control = diagram.Control;
-            // without a window there is no platform drag; the drag events may still come from a caller
-            if (control == null || !control.IsHandleCreated) return;
+            // only a control on a shown form can be the source of a platform drag; without one the drag
+            // events may still come from a caller, and a release over this diagram ends the drag
+            if (control == null || control.FindForm()?.Visible != true) return;
             control.DoDragDrop(new DataObject(typeof(Part).FullName, _CurrentPart), DragDropEffects.Copy | DragDropEffects.Move);
             // released where no diagram took the drop
             if (IsDragOutStarted && Diagram.CurrentTool == this) DoCancel();
         }
 
-        // The diagram under the pointer during a drag-out: the control that saw the drag input set it as the input's target.
-        private Diagram FindDropDiagram()
-        {
-            var target = Diagram.LastInput.TargetDiagram;
-            return target == null || target == Diagram || target.IsReadOnly ? null : target;
-        }
-
-        // Shows the "copy" cursor over a diagram that would take the drop.
+        // On a DragEnter (whose control hands its input to this diagram), remembers the entered diagram if it
+        // would take the drop, and shows the "copy" cursor there.
         private void DragOutOver()
         {
-            var target = FindDropDiagram();
-            if (target == _DropDiagram) return;
+            var e = Diagram.LastInput;
+            Console.WriteLine("DBG over " + e.EventType + " " + (e.TargetDiagram == Diagram));
+            if (e.EventType != "dragenter") return;
             if (_DropDiagram != null) _DropDiagram.CurrentCursor = "";
-            _DropDiagram = target;
-            if (target != null) target.CurrentCursor = "copy";
+            var target = e.TargetDiagram;
+            _DropDiagram = target == null || target == Diagram || target.IsReadOnly ? null : target;
+            if (_DropDiagram != null) _DropDiagram.CurrentCursor = "copy";
         }
 
         // Adds copies of the dragged parts to the diagram under the drop point, the grabbed part's copy located
         // at that point and the others at the same offsets, selects them and raises ExternalObjectsDropped there.
         private void DropOut()
         {
-            var target = FindDropDiagram();
-            if (target == null || _Source == null) return;
+            var target = _DropDiagram;
+            Console.WriteLine("DBG drop " + target + " " + target?.LastInput.EventType);
+            // the drop comes from the control of the diagram under the pointer
+            if (target == null || _Source == null || target.LastInput.EventType != "dragdrop") return;
             var drop = target.LastInput.DocumentPoint;
             var origin = _Source.Location;
             var parts = Diagram.Selection.Where(p => !(p is Link) && !(p is Adornment)).ToList();
