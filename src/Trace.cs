@@ -7,13 +7,13 @@ namespace Northwoods.Go
     internal static partial class Trace
     {
         /// <summary>Writes a debugging message.</summary>
-        public static void Debug(string msg) { System.Diagnostics.Trace.WriteLine("GoDebug: " + msg); }
+        public static void Debug(string msg) { System.Diagnostics.Trace.WriteLine("Debug: " + msg); }
 
         /// <summary>Reports an error and goes on.</summary>
-        public static void Error(string msg) { _Write("GoError: " + msg); }
+        public static void Error(string msg) { _Write("Error: " + msg); }
 
         /// <summary>Reports a warning and goes on.</summary>
-        public static void Warn(string msg) { _Write("GoWarning: " + msg); }
+        public static void Warn(string msg) { _Write("Warning: " + msg); }
 
         /// <summary>Throws an ArgumentOutOfRangeException for a value of type.propertyname outside range.</summary>
         public static void RangeError(object value, string range, Type type, string propertyname)
@@ -25,7 +25,7 @@ namespace Northwoods.Go
         public static void RangeError(object value, string range, string propertyname)
         {
             var msg = propertyname + " value is not in the range " + range + ": " + (value ?? "null");
-            _Write("GoError: " + msg);
+            _Write("Error: " + msg);
             throw new ArgumentOutOfRangeException(propertyname, value, msg);
         }
 

@@ -125,7 +125,7 @@ namespace Northwoods.Go.Tests
             {
                 System.Diagnostics.Trace.Listeners.Remove(collector);
             }
-            Assert.Contains(collector.Lines, l => l.Contains("GoError") && l.Contains("frozen"));
+            Assert.Contains(collector.Lines, l => l.Contains("Error") && l.Contains("frozen"));
             node.Data = new Item { Name = "B", Color = "blue" };
             Assert.Equal("B", text.Text);
             Assert.NotEqual("blue", text.Stroke?.Color);

@@ -339,7 +339,14 @@ namespace Northwoods.Go.Tools
             // only a control on a shown form can be the source of a platform drag; without one the drag
             // events may still come from a caller, and a release over this diagram ends the drag
             if (control == null || control.FindForm()?.Visible != true) return;
-            control.DoDragDrop(new DataObject(typeof(Part).FullName, _CurrentPart), DragDropEffects.Copy | DragDropEffects.Move);
+            var effect = control.DoDragDrop(new DataObject(typeof(Part).FullName, _CurrentPart), DragDropEffects.Copy | DragDropEffects.Move);
+            // Mono can return from a drop before the target has handled the drop message: let it arrive
+            var until = DateTime.Now.AddMilliseconds(500);
+            while (effect != DragDropEffects.None && IsDragOutStarted && DateTime.Now < until)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
             // released where no diagram took the drop
             if (IsDragOutStarted && Diagram.CurrentTool == this) DoCancel();
         }
@@ -349,7 +356,6 @@ namespace Northwoods.Go.Tools
         private void DragOutOver()
         {
             var e = Diagram.LastInput;
-            Console.WriteLine("DBG over " + e.EventType + " " + (e.TargetDiagram == Diagram));
             if (e.EventType != "dragenter") return;
             if (_DropDiagram != null) _DropDiagram.CurrentCursor = "";
             var target = e.TargetDiagram;
@@ -362,7 +368,6 @@ namespace Northwoods.Go.Tools
         private void DropOut()
         {
             var target = _DropDiagram;
-            Console.WriteLine("DBG drop " + target + " " + target?.LastInput.EventType);
             // the drop comes from the control of the diagram under the pointer
             if (target == null || _Source == null || target.LastInput.EventType != "dragdrop") return;
             var drop = target.LastInput.DocumentPoint;
