@@ -124,6 +124,26 @@ namespace Northwoods.Go.Tests
         }
 
         [Fact]
+        public void DraggedGroupCarriesItsMembersUnlessDragsMembersIsOff()
+        {
+            var member = MakeNode(100, 100);
+            var group = new Group("Spot");
+            group.Add(new Placeholder { Padding = new Margin(10) }, new Shape { Fill = new Brush("gray"), Stretch = Stretch.Fill });
+            using var ctl = MakeControl(group, member);
+            member.ContainingGroup = group;
+            ctl.Diagram.DoUpdate(true);
+            var corner = new Point(group.ActualBounds.X + 4, group.ActualBounds.Y + 4);
+            var delta = Drag(ctl, corner, 30, 20);
+            Assert.Equal(new Point(100 + delta.X, 100 + delta.Y), member.Location);
+
+            ctl.Diagram.ToolManager.DraggingTool.DragOptions.DragsMembers = false;
+            var before = member.Location;
+            ctl.Diagram.DoUpdate(true);
+            Drag(ctl, new Point(group.ActualBounds.X + 4, group.ActualBounds.Y + 4), 30, 20);
+            Assert.Equal(before, member.Location);
+        }
+
+        [Fact]
         public void DropFromPaletteAddsCopyToTargetDiagram()
         {
             var source = MakeNode(10, 10);
