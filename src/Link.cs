@@ -137,6 +137,7 @@ namespace Northwoods.Go
         // joins the new ends: their lists, and a bundle when another link joins the same two ports
         private void Connect()
         {
+            _Detached = false;
             _FromNode?.AddLinkConnected(this);
             _ToNode?.AddLinkConnected(this);
             _BundleOffset = 0;
@@ -264,11 +265,7 @@ namespace Northwoods.Go
         internal void UpdateRoute()
         {
             if (_ValidRoute) return;
-            if (_Detached)
-            {
-                _Detached = false;
-                Connect();
-            }
+            if (_Detached) Connect();
             _ComputingRoute = true;
             try
             {
@@ -318,7 +315,7 @@ namespace Northwoods.Go
             Point fromother = t.Known ? t.P : tr.Center;
             Point toother = f.Known ? f.P : fr.Center;
 
-            // a bundled link bends sideways through a point beside the middle
+            // a bundled link curves sideways through a point beside the middle
             Point mid = default(Point);
             bool bent = !ortho && _BundleOffset != 0;
             if (bent)
