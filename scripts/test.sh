@@ -13,6 +13,7 @@ if [ ${#need[@]} -gt 0 ]; then
   DEBIAN_FRONTEND=noninteractive $SUDO apt-get install -y "${need[@]}"
 fi
 dotnet build tests/Northwoods.Go.Tests.csproj -c Release
-runner=$(find ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48 -name xunit.console.exe | head -1)
+pkgs=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
+runner="$pkgs/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 export MONO_IOMAP=all
 xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" tests/bin/Release/net48/Northwoods.Go.Tests.dll -parallel none

@@ -89,7 +89,7 @@ namespace Northwoods.Go
         private static int Depth(Part p)
         {
             int d = 0;
-            for (Group? g = p.ContainingGroup; g != null && d < 1000; g = g.ContainingGroup) d++;
+            for (Group? g = p.ContainingGroup; g != null; g = g.ContainingGroup) d++;
             return d;
         }
 

@@ -38,6 +38,7 @@ namespace Northwoods.Go
         private double _ViewWidth;
         private double _ViewHeight;
         private bool _InDoUpdate;
+        private bool _UpdateAgain;
         private bool _ResizeNeeded;
         private double _SavedPixelRatio;
         private System.Windows.Forms.Timer _FrameTimer;
@@ -518,6 +519,13 @@ namespace Northwoods.Go
         /// <summary>Asks for an update (validate, lay out, redraw) on the control's message loop.</summary>
         public void RequestUpdate(bool alwaysQueueUpdate = false)
         {
+            if (_InDoUpdate)
+            {
+                // the running update serves ordinary requests on its thread; an insistent one, or one
+                // from another thread, gets another update after it
+                if (alwaysQueueUpdate || (Control != null && Control.InvokeRequired)) _UpdateAgain = true;
+                return;
+            }
             if (_UpdateQueued && !alwaysQueueUpdate) return;
             _UpdateQueued = true;
             var c = Control;
@@ -569,7 +577,6 @@ namespace Northwoods.Go
             if (!b && !_UpdateQueued) return;
             if (_InDoUpdate) return;
             _InDoUpdate = true;
-            _UpdateQueued = true;  // requests made during the update are served by it
             try
             {
                 MaybeResize();
@@ -593,6 +600,11 @@ namespace Northwoods.Go
             {
                 _InDoUpdate = false;
                 _UpdateQueued = false;
+                if (_UpdateAgain)
+                {
+                    _UpdateAgain = false;
+                    RequestUpdate();
+                }
             }
         }
 

@@ -38,7 +38,7 @@ namespace Northwoods.Go
         {
             if (g == null) return false;
             Group? grp = _ContainingGroup;
-            while (grp != null && !ReferenceEquals(grp, this))
+            while (grp != null)
             {
                 if (ReferenceEquals(grp, g)) return true;
                 grp = grp._ContainingGroup;
@@ -67,7 +67,7 @@ namespace Northwoods.Go
             foreach (Part p in all)
             {
                 bool nested = false;
-                for (Group? g = p._ContainingGroup; g != null && !ReferenceEquals(g, p); g = g._ContainingGroup)
+                for (Group? g = p._ContainingGroup; g != null; g = g._ContainingGroup)
                 {
                     if (all.Contains(g)) { nested = true; break; }
                 }
