@@ -72,7 +72,7 @@ namespace Example
             var node = new Node("Spot") { Location = location };
             node.Add(
                 new Shape("RoundedRectangle") { Name = "SHAPE", Fill = new Brush(color), Width = 120, Height = 50 },
-                new TextBlock(text) { Name = "TEXT", Editable = true, Margin = new Margin(6) });
+                new TextBlock(text) { Name = "TEXT", Editable = true, IsMultiline = false, Margin = new Margin(6) });
             return node;
         }
 
