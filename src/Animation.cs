@@ -870,7 +870,7 @@ namespace Northwoods.Go
         {
             // Time is rescaled so the first half covers 0 to 1. For example, at 300 of 600 ms from
             // 0 by 100, the result is 50.
-            currentTime /= duration / 2;
+            currentTime /= duration / 2.0;
             if (currentTime < 1)
                 return byValue / 2 * currentTime * currentTime + startValue;
             var a = -byValue / 2;

@@ -366,7 +366,7 @@ namespace Northwoods.Go
 
 
             if (stopsAllAnimations)
-                foreach (var anim in _ActiveAnimations) anim.DoCompletion(true);
+                foreach (var anim in _ActiveAnimations.ToList()) anim.DoCompletion(true);
         }
 
         /// <summary>

@@ -28,10 +28,13 @@ namespace Northwoods.Go
             if (Panel is Link) InvalidateMeasure(true);
         }
 
-        /// <summary>Gets or sets the identifier that makes this element a port of its node; null means it is not a port.</summary>
+        /// <summary>
+        /// Gets or sets the identifier that makes this element a port of its node; null means it is not a port.
+        /// A node is its own main port, "", unless given another identifier.
+        /// </summary>
         public string PortId
         {
-            get { return _PortId; }
+            get { return _PortId ?? (this is Node ? "" : null); }
             set
             {
                 string old = _PortId;

@@ -103,8 +103,8 @@ namespace Northwoods.Go
                 copy._Layout = null!;
             }
 
-            // Clears this group's external-link cache, not the copy's.
-            _ExternalLinksConnected = null;
+            // The copy does not share this group's external-link cache.
+            copy._ExternalLinksConnected = null;
         }
 
         /// <summary>

@@ -13,7 +13,7 @@ namespace Northwoods.Go
         private Link _LabeledLink = null;
 
         /// <summary>Gets the main port: the element whose PortId is "", or else the node itself.</summary>
-        public GraphObject Port => FindPortElement(this, "") ?? this;
+        public GraphObject Port => Elements?.Select(e => FindPortElement(e, "")).FirstOrDefault(e => e != null) ?? this;
 
         /// <summary>Gets all the links that come into or go out of this node.</summary>
         public IEnumerable<Link> LinksConnected => _LinksConnected;

@@ -642,12 +642,11 @@ namespace Northwoods.Go
       if (!this._Loaded && image != null && image.IsComplete)
         this._Loaded = true;
 
-      // With no element there is no natural size, so an unset DesiredSize falls back to 0 instead
-      // of an infinite available size.
+      // With no element there is no natural size, so an infinite available size falls back to 0.
       if (image == null)
       {
-        if (!Util.IsFinite(size.Width)) width = 0;
-        if (!Util.IsFinite(size.Height)) height = 0;
+        if (!Util.IsFinite(width)) width = 0;
+        if (!Util.IsFinite(height)) height = 0;
       }
 
       // When the size is not given and not stretched on this axis, the loaded image or SourceRect

@@ -101,6 +101,22 @@ namespace Northwoods.Go.Tests
         }
 
         [Fact]
+        public void StopAllAnimationsEndsOddDurationAtEndValue()
+        {
+            var node = MakeNode(0, 0);
+            var (form, diagram) = Show(node);
+            using (form)
+            {
+                var anim = new Animation { Duration = 3 };
+                anim.Add(node, "Position", new Point(0, 0), new Point(100, 50));
+                anim.Start();
+                diagram.AnimationManager.StopAnimation(true);
+                Assert.False(anim.IsAnimating);
+                Assert.Equal(new Point(100, 50), node.Position);
+            }
+        }
+
+        [Fact]
         public void DefinedEffectIsUsedByName()
         {
             var node = MakeNode(0, 0);

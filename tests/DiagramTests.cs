@@ -116,11 +116,15 @@ namespace Northwoods.Go.Tests
             var d = control.Diagram;
             d.Add(MakeNode("red", 20, 20));
             d.Add(MakeNode("blue", 120, 80));
+            var faint = MakeNode("transparent", 200, 20);
+            faint.Opacity = 0.5;  // opacity scales the fill's alpha: a transparent fill stays unseen
+            d.Add(faint);
             for (int i = 0; i < 5; i++) Application.DoEvents();
             d.Immediate();
             var bmp = control.Context.UnderlyingBitmap;
             Assert.True(IsRed(PixelAt(bmp, d, new Point(40, 35))));
             Assert.True(IsBlue(PixelAt(bmp, d, new Point(140, 95))));
+            Assert.Equal(PixelAt(bmp, d, new Point(220, 60)).ToArgb(), PixelAt(bmp, d, new Point(220, 35)).ToArgb());
         }
 
         [Fact]

@@ -90,6 +90,8 @@ namespace Northwoods.Go.Tests
             Assert.Contains(link, a.FindLinksConnected("out"));
             Assert.Empty(a.FindLinksConnected("in"));
             Assert.Same(a, a.Port);
+            // the node as its own main port counts only the links at that port
+            Assert.DoesNotContain(link, a.FindLinksConnected(a.Port.PortId));
         }
 
         // J9: moving a node reroutes its links to the node's new place

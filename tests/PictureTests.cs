@@ -113,6 +113,14 @@ namespace Northwoods.Go.Tests
         }
 
         [Fact]
+        public void PictureWithoutSourceMeasuresToItsSize()
+        {
+            var pic = new Picture { Width = 30, Height = 20 };
+            using var bmp = Render(pic);
+            Assert.Equal(new Size(30, 20), pic.MeasuredBounds.Size);
+        }
+
+        [Fact]
         public void UrlSourceLoadsFromHttpServerAndMeasuresAgain()
         {
             var bytes = File.ReadAllBytes(RedBluePng);

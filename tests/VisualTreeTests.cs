@@ -57,6 +57,26 @@ namespace Northwoods.Go.Tests
         }
 
         [Fact]
+        public void SpotPanelCountsEachMarginOnce()
+        {
+            // a child wider than the main shape keeps its margin of 6 on both sides
+            var wide = new Shape { DesiredSize = new Size(60, 10), Stroke = null, Margin = new Margin(6) };
+            var panel = new Panel("Spot").Add(new Shape { DesiredSize = new Size(20, 20), Stroke = null }, wide);
+            Layout(panel);
+            Assert.Equal(72, panel.MeasuredBounds.Width);
+            Assert.Equal(6, wide.ActualBounds.X);
+            // the vertical offset counts the top margin, not the right one
+            wide.Margin = new Margin(6, 0);
+            Layout(panel);
+            Assert.Equal(new Size(60, 22), panel.MeasuredBounds.Size);
+            // a vertically stretched bar drops only its vertical margins
+            var bar = new Shape { Width = 4, Stroke = null, Stretch = Stretch.Vertical, Alignment = Spot.Right, AlignmentFocus = Spot.Left, Margin = new Margin(0, 3) };
+            panel = new Panel("Spot").Add(new Shape { DesiredSize = new Size(20, 20), Stroke = null }, bar);
+            Layout(panel);
+            Assert.Equal(new Size(27, 20), panel.MeasuredBounds.Size);
+        }
+
+        [Fact]
         public void TablePanelPlacesCellsByRowAndColumn()
         {
             var a = new Shape { DesiredSize = new Size(40, 20), Fill = new Brush("red"), Stroke = null };

@@ -67,7 +67,7 @@ public sealed class PanelLayoutSpot : PanelLayout {
 
             margin = obj.Margin;
             double mleft = margin.Left;
-            double mright = margin.Right;
+            double mright = margin.Top;
             rx = margin.Right + margin.Left;
             ry = margin.Top + margin.Bottom;
 
@@ -90,8 +90,8 @@ public sealed class PanelLayoutSpot : PanelLayout {
                 break;
             case Stretch.Vertical:
                 h2 = mh;
-                rx = 0;
-                mleft = 0;
+                ry = 0;
+                mright = 0;
                 break;
             }
 
@@ -139,8 +139,8 @@ public sealed class PanelLayoutSpot : PanelLayout {
                 oy += (aln.Y * mh) + aln.OffsetY - p2.Y;
             } else {
                 // place this object along edges or in center
-                ox += (aln.X * mw) + aln.OffsetX - (aln2.X * mb.Width + aln2.OffsetX) - margin.Left;
-                oy += (aln.Y * mh) + aln.OffsetY - (aln2.Y * mb.Height + aln2.OffsetY) - margin.Top;
+                ox += (aln.X * mw) + aln.OffsetX - (aln2.X * mb.Width + aln2.OffsetX);
+                oy += (aln.Y * mh) + aln.OffsetY - (aln2.Y * mb.Height + aln2.OffsetY);
             }
 
             // The first counted child sets the union, and each later child grows it.

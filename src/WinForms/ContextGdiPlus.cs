@@ -105,9 +105,8 @@ namespace Northwoods.Go.WinForms {
         return orig;
       }
       else {
-        // Global alpha replaces the colour's own alpha rather than multiplying it; 0.5 gives 127
-        // whatever the original alpha was.
-        return Color.FromArgb((int)(255 * _GlobalAlpha), orig);
+        // Global alpha multiplies the colour's own alpha; 0.5 on an opaque colour gives 127.
+        return Color.FromArgb((int)(orig.A * _GlobalAlpha), orig);
       }
     }
 
@@ -506,8 +505,8 @@ namespace Northwoods.Go.WinForms {
 
     public GradientRef CreateRadialGradient(Brush b, double w, double h, double x0, double y0, double r0, double x1, double y1, double r1) {
       if (ConstructedGradients.TryGetValue((b, w, h), out var gr) && gr.Width == w && gr.Height == h) return gr;
-      // A zero inner radius falls back to half the larger of width and height.
-      var r = r0 == 0 ? Math.Max(w, h) / 2 : r0;
+      // The ellipse is the outer circle; a zero outer radius falls back to half the larger of width and height.
+      var r = r1 == 0 ? Math.Max(w, h) / 2 : r1;
       var rec = new RectangleF((float)(x0 - r), (float)(y0 - r), (float)r * 2, (float)r * 2);
       var path = new global::System.Drawing.Drawing2D.GraphicsPath();
       path.AddEllipse(rec);
