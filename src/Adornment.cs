@@ -11,12 +11,6 @@ namespace Northwoods.Go
             LayerName = "Adornment";
         }
 
-        /// <summary>Creates an adornment with the panel layout of the given name, in the "Adornment" layer.</summary>
-        public Adornment(string type) : base(type)
-        {
-            LayerName = "Adornment";
-        }
-
         /// <summary>Gets the element that this adornment decorates.</summary>
         public GraphObject AdornedElement { get; internal set; }
     }

@@ -5,7 +5,7 @@ namespace Northwoods.Go
     /// </summary>
     [TypeConverter(typeof(BrushTypeConverter))]
     [JsonConverter(typeof(BrushJsonConverter))]
-    public partial class Brush
+    public class Brush
     {
         /// <summary>Creates a brush with the given paint.</summary>
         public Brush(Paint paint) { Paint = paint; }
@@ -15,9 +15,6 @@ namespace Northwoods.Go
 
         /// <summary>The paint of this brush (null when it paints nothing).</summary>
         public Paint Paint { get; }
-
-        /// <summary>The colour string of a solid brush, otherwise null.</summary>
-        public string Color { get { return (Paint as SolidPaint)?.Color; } }
 
         /// <summary>True if the string is a CSS colour that the library can parse.</summary>
         public static bool IsValidColor(string color) { return Colors._TryParse(color, out _); }

@@ -3,8 +3,7 @@ using SkiaSharp;
 namespace Northwoods.Go
 {
     /// <summary>
-    /// What SkiaSharp drawing contexts share: measuring text in a <see cref="Font"/> and turning colour
-    /// strings into SKColors.
+    /// What SkiaSharp drawing contexts share: measuring text in a <see cref="Font"/>.
     /// </summary>
     internal partial class ContextSkiaSharpBase
     {
@@ -30,13 +29,6 @@ namespace Northwoods.Go
         {
             (font ?? _DefaultFont).SkFont.GetFontMetrics(out var m);
             return -m.Ascent;
-        }
-
-        /// <summary>Parses a CSS colour string; an unknown string gives black.</summary>
-        internal static SKColor _ToSKColor(string color)
-        {
-            if (color == null || !Colors._TryParse(color, out var c)) return SKColors.Black;
-            return new SKColor((byte)c.R, (byte)c.G, (byte)c.B, (byte)Math.Round(c.A * 255));
         }
     }
 }

@@ -61,7 +61,7 @@ namespace Northwoods.Go
             var positions = new Dictionary<Part, Point>();
             foreach (Part part in Parts)
             {
-                if (part.IsNodeLike() && part.Layer != null && !part.Layer.IsTemporary) positions[part] = part.Position;
+                if (part.IsNodeLike() && !part.Layer.IsTemporary) positions[part] = part.Position;
             }
             _AnimationStartPositions = positions;
         }
@@ -89,12 +89,8 @@ namespace Northwoods.Go
         internal void AnimateCollapseExpand(Node node, Node rootNode, bool collapse)
         {
             var am = _AnimationManager;
-            if (am == null) return;
             string reason = collapse ? "Collapse SubGraph" : "Expand SubGraph";
-            if (!am._PendingAnimation || !am._AnimationReasons.Contains(reason))
-            {
-                if (!am.PrepareAutomaticAnimation(reason)) return;
-            }
+            if ((!am._PendingAnimation || !am._AnimationReasons.Contains(reason)) && !am.PrepareAutomaticAnimation(reason)) return;
             if (collapse) am.AddCollapsedNode(node, rootNode);
             else am.AddExpandedNode(node, rootNode);
             RequestUpdate();

@@ -55,7 +55,7 @@ namespace Northwoods.Go
             List<Group> groups = new List<Group>();
             foreach (Part part in Parts)
             {
-                if (part.Layer == null || part.Layer.IsTemporary || part is Adornment) continue;
+                if (part.Layer.IsTemporary || part is Adornment) continue;
                 if (part is Group g && g.Layout != null) groups.Add(g);
                 if (part.ContainingGroup == null) tops.Add(part);
             }
@@ -86,7 +86,8 @@ namespace Northwoods.Go
             if (any) RaiseDiagramEvent(DiagramEventName.LayoutCompleted);
         }
 
-        private static int Depth(Part p)
+        // how many groups contain the part
+        internal static int Depth(Part p)
         {
             int d = 0;
             for (Group? g = p.ContainingGroup; g != null; g = g.ContainingGroup) d++;

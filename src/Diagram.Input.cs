@@ -200,7 +200,7 @@ namespace Northwoods.Go
             var old = Position;
             Position = new Point(old.X + _AutoScrollDelta.X, old.Y + _AutoScrollDelta.Y);
             var moved = Position;
-            if (moved.X == old.X && moved.Y == old.Y)
+            if (moved == old)
             {
                 // at the end of the document
                 StopAutoScroll();

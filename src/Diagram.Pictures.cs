@@ -13,14 +13,7 @@ namespace Northwoods.Go
         /// <summary>
         /// The image loader and cache shared by all diagrams, made on first use.
         /// </summary>
-        internal static IImageManager _ImageManager
-        {
-            get
-            {
-                if (_ImageManagerInstance == null) _ImageManagerInstance = new WinForms.ImageManager();
-                return _ImageManagerInstance;
-            }
-        }
+        internal static IImageManager _ImageManager => _ImageManagerInstance ??= new WinForms.ImageManager();
 
         /// <summary>
         /// Records the Picture under its element's source; while the element is still loading,

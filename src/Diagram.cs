@@ -26,14 +26,14 @@ namespace Northwoods.Go
         internal int _Uid;
         internal object _Canvas;
         internal static Dictionary<int, Diagram> _AllDiagrams = new Dictionary<int, Diagram>();
-        internal ITextInfo _TextInfo;
         // the overviews that show this diagram; they redraw when it redraws
         internal readonly List<Overview> _Overviews = new List<Overview>();
         private static int _NextUid;
         private double _Scale = 1;
         private double _Opacity = 1;
         private Rect _DocumentBounds = new Rect(0, 0, 0, 0);
-        private readonly Margin _Padding = new Margin(5);
+        // the document bounds reach this far beyond the parts
+        private const double DocumentPadding = 5;
         // the viewport in control pixels, without the visible scroll bars
         private double _ViewWidth;
         private double _ViewHeight;
@@ -99,8 +99,6 @@ namespace Northwoods.Go
         #endregion
 
         #region layers and parts
-        /// <summary>The layers, back to front.</summary>
-        public IEnumerable<Layer> Layers => _Layers;
         /// <summary>Every part in every layer.</summary>
         public IEnumerable<Part> Parts => _Layers.SelectMany(l => l._Parts);
         /// <summary>Every node in every layer.</summary>
@@ -137,7 +135,7 @@ namespace Northwoods.Go
             _RememberPictures(part, true);
             part.InvalidateMeasure(false);
             if (!layer.IsTemporary && !(part is Link) && !part.Location.IsReal()) Layout.InvalidateLayout();
-            if (part.IsSelected && !_Selection.Contains(part)) _Selection.Add(part);
+            if (part.IsSelected) SetSelected(part, true);
             part.UpdateAdornments();
             RequestUpdate();
         }
@@ -294,9 +292,8 @@ namespace Northwoods.Go
 
         private void ViewportChanged(Rect old)
         {
-            _InvalidScrollBars = true;
+            InvalidateScrollBars();
             RaiseDiagramEvent(DiagramEventName.ViewportBoundsChanged, null, old);
-            InvalidateDraw();
         }
 
         // In ScrollMode.Document the viewport stays within the document; a smaller document stays in view.
@@ -331,18 +328,15 @@ namespace Northwoods.Go
         // the bounds that the viewport scrolls over; an overview uses its observed diagram's
         internal virtual Rect ComputeDocumentBounds()
         {
+            return VisibleBounds(_Layers.Where(l => !l.IsTemporary).SelectMany(l => l._Parts)).Inflate(DocumentPadding, DocumentPadding);
+        }
+
+        // the union of the visible parts' bounds; an empty rectangle at the origin when there are none
+        private static Rect VisibleBounds(IEnumerable<Part> parts)
+        {
             var r = new Rect(double.NaN, double.NaN, double.NaN, double.NaN);
-            foreach (var layer in _Layers)
-            {
-                if (layer.IsTemporary) continue;
-                foreach (var part in layer._Parts)
-                {
-                    if (part.IsVisible()) r = r.Union(part.ActualBounds);
-                }
-            }
-            if (!r.IsReal()) r = new Rect(0, 0, 0, 0);
-            return new Rect(r.X - _Padding.Left, r.Y - _Padding.Top,
-                            r.Width + _Padding.Left + _Padding.Right, r.Height + _Padding.Top + _Padding.Bottom);
+            foreach (var part in parts) if (part.IsVisible()) r = r.Union(part.ActualBounds);
+            return r.IsReal() ? r : new Rect(0, 0, 0, 0);
         }
 
         internal void UpdateDocumentBounds()
@@ -401,7 +395,6 @@ namespace Northwoods.Go
             _Canvas = control;
             _Uid = ++_NextUid;
             _AllDiagrams[_Uid] = this;
-            _TextInfo = new WinFormsTextInfo();
             // an update asked for before the handle existed, or queued on a handle that was
             // recreated since, is queued again on the new handle
             control.HandleCreated += (sender, e) =>
@@ -625,7 +618,6 @@ namespace Northwoods.Go
                     else if (part.IsReadyToMeasureArrange()) part.EnsureBounds();
                 }
             }
-            int Depth(Part p) { int d = 0; for (var g = p.ContainingGroup; g != null && d < 1000; g = g.ContainingGroup) d++; return d; }
             foreach (var g in groups.OrderByDescending(Depth)) g.EnsureBounds();
             foreach (var l in links) if (l.IsReadyToMeasureArrange()) l.EnsureBounds();
             // adornments last: they follow the bounds of the parts they adorn
@@ -702,13 +694,7 @@ namespace Northwoods.Go
             props ??= new ImageDataProperties();
             if (_UpdateQueued || !IsInitialLayoutCompleted) DoUpdate(true);
             HashSet<Part> only = props.Parts != null ? new HashSet<Part>(props.Parts) : null;
-            Rect bounds = _DocumentBounds;
-            if (only != null)
-            {
-                bounds = new Rect(double.NaN, double.NaN, double.NaN, double.NaN);
-                foreach (var part in only) if (part.IsVisible()) bounds = bounds.Union(part.ActualBounds);
-                if (!bounds.IsReal()) bounds = new Rect(0, 0, 0, 0);
-            }
+            Rect bounds = only != null ? VisibleBounds(only) : _DocumentBounds;
             var pad = props.Padding;
             double padw = pad.Left + pad.Right, padh = pad.Top + pad.Bottom;
             var max = props.MaxSize ?? new Size(2000, 2000);

@@ -80,11 +80,9 @@ namespace Northwoods.Go
         /// The context's transform on entry maps this element's panel coordinates to the view; it is the
         /// same on exit.
         /// </remarks>
-        internal virtual void Draw(IDrawingContext ctx, Diagram diagram)
+        internal void Draw(IDrawingContext ctx, Diagram diagram)
         {
-            if (!_Visible || _Opacity == 0) return;
-            var ab = _ActualBounds;
-            if (!ab.IsReal()) return;
+            if (!_Visible || _Opacity == 0 || !_ActualBounds.IsReal()) return;
             var t = ctx._CachedTransform;
             double m11 = t.M11, m12 = t.M12, m21 = t.M21, m22 = t.M22, dx = t.Dx, dy = t.Dy;
             double alpha = ctx.GlobalAlpha;
@@ -92,25 +90,14 @@ namespace Northwoods.Go
             if (clips)
             {
                 // the cell rect is in the panel's coordinates, the ones in force now
-                var cr = _ClipRect.Value;
                 ctx.CommitTransform();
-                ctx.Save();
-                ctx.BeginPath();
-                ctx.Rect(cr.X, cr.Y, cr.Width, cr.Height);
-                ctx.Clip();
+                _SaveAndClip(ctx, _ClipRect.Value);
             }
             var lt = Transform;
             ctx.Transform(lt.M11, lt.M12, lt.M21, lt.M22, lt.Dx, lt.Dy);
             ctx.CommitTransform();
             if (_Opacity != 1) _SetAlpha(ctx, alpha * _Opacity);
-            if (_Background != null)
-            {
-                var lb = _LocalBounds;
-                _SetBrush(ctx, _Background, lb, true);
-                ctx.BeginPath();
-                ctx.Rect(lb.X, lb.Y, lb.Width, lb.Height);
-                ctx.Fill();
-            }
+            if (_Background != null) _FillRect(ctx, _Background, _LocalBounds);
             DrawProtected(ctx, diagram);
             if (ctx.GlobalAlpha != alpha) _SetAlpha(ctx, alpha);
             ctx.SetTransform(m11, m12, m21, m22, dx, dy);
@@ -119,16 +106,20 @@ namespace Northwoods.Go
         }
 
         /// <summary>The deepest visible, pickable element at a document point that passes pred, or null.</summary>
-        internal virtual GraphObject FindObjectAtPoint(Point docPoint, Func<GraphObject, bool> pred)
+        internal GraphObject FindObjectAtPoint(Point docPoint, Func<GraphObject, bool> pred)
         {
-            var pp = _Panel == null ? docPoint : _Panel.GetLocalPoint(docPoint);
-            return _FindAt(pp, pred, out _);
+            return _FindAt(_Panel == null ? docPoint : _Panel.GetLocalPoint(docPoint), pred, out _);
         }
 
         /// <summary>Converts a document point into this element's local coordinates.</summary>
         public Point GetLocalPoint(Point docPoint)
         {
-            var pp = _Panel == null ? docPoint : _Panel.GetLocalPoint(docPoint);
+            return _ToLocal(_Panel == null ? docPoint : _Panel.GetLocalPoint(docPoint));
+        }
+
+        // a point in the panel's coordinates, in this element's local coordinates
+        private Point _ToLocal(Point pp)
+        {
             var inv = new Transform();
             var t = Transform;
             inv.Set(t.M11, t.M12, t.M21, t.M22, t.Dx, t.Dy);
@@ -599,7 +590,6 @@ namespace Northwoods.Go
         {
             _ClipRect = clipRect;
             ArrangeProtected(x, y, Math.Max(width, 0), Math.Max(height, 0));
-            _Transform = null;
             InvalidArrange = false;
             // a part's elements move only with it, so one request for the part will do
             if (_Panel == null) InvalidateDraw();
@@ -610,17 +600,7 @@ namespace Northwoods.Go
         {
             var r = new Rect(x, y, Math.Max(w, 0), Math.Max(h, 0));
             _LocalMeasured = r;
-            if (_Angle != 0 || _Scale != 1)
-            {
-                var rs = new Transform();
-                rs.Rotate(_Angle);
-                rs.Scale(_Scale, _Scale);
-                _MeasuredBounds = rs.TransformRect(r);
-            }
-            else
-            {
-                _MeasuredBounds = r;
-            }
+            _MeasuredBounds = _Angle != 0 || _Scale != 1 ? _RotateScale().TransformRect(r) : r;
         }
 
         /// <summary>Sets <see cref="ActualBounds"/>; the natural size grows or shrinks with the arranged size.</summary>
@@ -680,15 +660,21 @@ namespace Northwoods.Go
             var ab = _ActualBounds;
             if (!ab.IsReal()) return t;
             if (this is Panel p && p.IsTableRowCol()) return t;  // their elements are placed in the table's coordinates
-            var lr = _LocalBounds;
-            var rs = new Transform();
-            rs.Rotate(_Angle);
-            rs.Scale(_Scale, _Scale);
-            var b = rs.TransformRect(lr);
+            var rs = _RotateScale();
+            var b = rs.TransformRect(_LocalBounds);
             // the turned and scaled local rect is centred in the arranged bounds
             t.Translate(ab.X + (ab.Width - b.Width) / 2 - b.X, ab.Y + (ab.Height - b.Height) / 2 - b.Y);
             t.Multiply(rs);
             return t;
+        }
+
+        // the turn and scale of this element within its panel
+        private Transform _RotateScale()
+        {
+            var rs = new Transform();
+            rs.Rotate(_Angle);
+            rs.Scale(_Scale, _Scale);
+            return rs;
         }
 
         /// <summary>Gets the stretch in force: Stretch, or else what the containing table's row and column give, or else None.</summary>
@@ -769,10 +755,7 @@ namespace Northwoods.Go
         /// <summary>Gets the document point at a spot of this element's bounds.</summary>
         public Point GetDocumentPoint(Spot s)
         {
-            var lb = _LocalBounds;
-            if (!s.IsSpot()) s = Spot.Center;
-            var p = new Point(lb.X + s.X * lb.Width + s.OffsetX, lb.Y + s.Y * lb.Height + s.OffsetY);
-            return _LocalToDocument(p);
+            return _LocalToDocument(Point.SetSpot(_LocalBounds, s.IsSpot() ? s : Spot.Center));
         }
 
         /// <summary>Gets the bounds of this element in document coordinates.</summary>
@@ -863,11 +846,7 @@ namespace Northwoods.Go
             hit = false;
             if (!_Visible || !_Pickable || !_ActualBounds.IsReal()) return null;
             if (_ClipRect.HasValue && !_ClipRect.Value.Contains(pp)) return null;
-            var inv = new Transform();
-            var t = Transform;
-            inv.Set(t.M11, t.M12, t.M21, t.M22, t.Dx, t.Dy);
-            inv.Invert();
-            var lp = inv.TransformPoint(pp);
+            var lp = _ToLocal(pp);
             if (this is Panel panel)
             {
                 var elts = panel._Elements;
@@ -903,20 +882,52 @@ namespace Northwoods.Go
             GradientRef grad;
             var s = gp.Start.IsSpot() ? gp.Start : (gp is RadialGradientPaint ? Spot.Center : Spot.Top);
             var e = gp.End.IsSpot() ? gp.End : (gp is RadialGradientPaint ? Spot.Center : Spot.Bottom);
-            double x0 = r.X + s.X * r.Width + s.OffsetX, y0 = r.Y + s.Y * r.Height + s.OffsetY;
-            double x1 = r.X + e.X * r.Width + e.OffsetX, y1 = r.Y + e.Y * r.Height + e.OffsetY;
+            var p0 = Point.SetSpot(r, s);
+            var p1 = Point.SetSpot(r, e);
             if (gp is RadialGradientPaint rp)
             {
                 double r0 = Util.IsFinite(rp.StartRadius) ? rp.StartRadius : 0;
                 double r1 = Util.IsFinite(rp.EndRadius) ? rp.EndRadius : Math.Max(r.Width, r.Height) / 2;
-                grad = ctx.CreateRadialGradient(brush, r.Width, r.Height, x0, y0, r0, x1, y1, r1);
+                grad = ctx.CreateRadialGradient(brush, r.Width, r.Height, p0.X, p0.Y, r0, p1.X, p1.Y, r1);
             }
             else
             {
-                grad = ctx.CreateLinearGradient(brush, r.Width, r.Height, x0, y0, x1, y1);
+                grad = ctx.CreateLinearGradient(brush, r.Width, r.Height, p0.X, p0.Y, p1.X, p1.Y);
             }
             ctx.AddColorStops(grad, gp.ColorStops);
             if (fill) ctx.SetGradientFill(grad); else ctx.SetGradientStroke(grad);
+        }
+
+        /// <summary>Fills the rect r with a brush.</summary>
+        internal static void _FillRect(IDrawingContext ctx, Brush brush, Rect r)
+        {
+            _SetBrush(ctx, brush, r, true);
+            ctx.BeginPath();
+            ctx.Rect(r.X, r.Y, r.Width, r.Height);
+            ctx.Fill();
+        }
+
+        /// <summary>Strokes the context's current path with a brush (a gradient spans r), a width and a dash pattern (null for solid).</summary>
+        internal static void _StrokePath(IDrawingContext ctx, Brush brush, Rect r, double width, float[] dash, float dashOffset)
+        {
+            _SetBrush(ctx, brush, r, false);
+            ctx.LineWidth = width;
+            if (dash != null)
+            {
+                ctx.DisableDash();
+                ctx.EnableDash(dash, dashOffset, (float)width);
+            }
+            ctx.Stroke();
+            if (dash != null) ctx.DisableDash();
+        }
+
+        /// <summary>Saves the context's state, then clips to the rect r (Restore undoes both).</summary>
+        internal static void _SaveAndClip(IDrawingContext ctx, Rect r)
+        {
+            ctx.Save();
+            ctx.BeginPath();
+            ctx.Rect(r.X, r.Y, r.Width, r.Height);
+            ctx.Clip();
         }
         #endregion
 

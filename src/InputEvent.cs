@@ -55,8 +55,6 @@ namespace Northwoods.Go
 
         /// <summary>Gets whether the Control key was held.</summary>
         public bool Control => (Modifiers & 1) != 0;
-        /// <summary>Gets whether the Alt key was held.</summary>
-        public bool Alt => (Modifiers & 2) != 0;
         /// <summary>Gets whether the Shift key was held.</summary>
         public bool Shift => (Modifiers & 4) != 0;
 

@@ -21,7 +21,5 @@ namespace Northwoods.Go
         public bool AllowUngroup { get; set; } = true;
         /// <summary>Gets or sets whether this layer holds temporary parts, such as adornments, that are left out of the document bounds.</summary>
         public bool IsTemporary { get; set; }
-        /// <summary>Gets the parts in this layer, back to front.</summary>
-        public IEnumerable<Part> Parts => _Parts;
     }
 }

@@ -1,5 +1,6 @@
 namespace Northwoods.Go
 {
+    /// <summary>How the ends of strokes are drawn.</summary>
     public enum LineCap
     {
         Butt,

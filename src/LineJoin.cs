@@ -1,5 +1,6 @@
 namespace Northwoods.Go
 {
+    /// <summary>How the corners of strokes are drawn.</summary>
     public enum LineJoin
     {
         Bevel,

@@ -321,7 +321,7 @@ namespace Northwoods.Go
             if (bent)
             {
                 Point a = toother, b = fromother;
-                double len = Math.Sqrt((b.X - a.X) * (b.X - a.X) + (b.Y - a.Y) * (b.Y - a.Y));
+                double len = Distance(a, b);
                 if (len > 0)
                 {
                     mid = new Point((a.X + b.X) / 2 - (b.Y - a.Y) / len * _BundleOffset, (a.Y + b.Y) / 2 + (b.X - a.X) / len * _BundleOffset);
@@ -433,7 +433,6 @@ namespace Northwoods.Go
         private End ComputeDefaultEnd(bool from, Node node, GraphObject port, Rect r, Point other, bool ortho, Point othercenter)
         {
             End e = default(End);
-            e.Known = true;
             Point c = r.Center;
             if (!ortho)
             {
@@ -448,7 +447,7 @@ namespace Northwoods.Go
             if (_BundleOffset != 0)
             {
                 double bx = othercenter.X - c.X, by = othercenter.Y - c.Y;
-                double blen = Math.Sqrt(bx * bx + by * by);
+                double blen = Distance(c, othercenter);
                 if (blen > 0)
                 {
                     double sign = from ? 1 : -1;
@@ -553,7 +552,6 @@ namespace Northwoods.Go
         // the Shape drawing the route: the first Shape without an arrowhead
         internal Shape FindPath()
         {
-            if (_Elements == null) return null;
             foreach (GraphObject elt in _Elements)
             {
                 if (elt is Shape s && s.ToArrow == "None" && s.FromArrow == "None") return s;
@@ -595,7 +593,7 @@ namespace Northwoods.Go
             double idx = elt.SegmentIndex;
             if (double.IsNegativeInfinity(idx) || n == 1)
             {
-                p = n == 1 ? _Points[0] : GetMidPoint(out angle);
+                p = GetMidPoint(out angle);
             }
             else
             {
@@ -615,9 +613,9 @@ namespace Northwoods.Go
             return p;
         }
 
-        private static double Distance(Point a, Point b) => Math.Sqrt((b.X - a.X) * (b.X - a.X) + (b.Y - a.Y) * (b.Y - a.Y));
+        internal static double Distance(Point a, Point b) => Math.Sqrt((b.X - a.X) * (b.X - a.X) + (b.Y - a.Y) * (b.Y - a.Y));
 
-        private static Point Lerp(Point a, Point b, double f) => new Point(a.X + (b.X - a.X) * f, a.Y + (b.Y - a.Y) * f);
+        internal static Point Lerp(Point a, Point b, double f) => new Point(a.X + (b.X - a.X) * f, a.Y + (b.Y - a.Y) * f);
 
         /// <summary>
         /// Spreads the middles of a bundle's links apart: each gets a sideways offset, the bundle centered
@@ -626,12 +624,11 @@ namespace Northwoods.Go
         internal void ArrangeBundledLinks(List<Link> links, bool smooth)
         {
             int n = links.Count;
-            Link first = n > 0 ? links[0] : this;
             for (int i = 0; i < n; i++)
             {
                 Link link = links[i];
-                double offset = n > 1 ? (i - (n - 1) / 2.0) * _BundleSpacing : 0;
-                if (link._FromNode != first._FromNode) offset = -offset;
+                double offset = (i - (n - 1) / 2.0) * _BundleSpacing;
+                if (link._FromNode != links[0]._FromNode) offset = -offset;
                 if (link._BundleOffset != offset)
                 {
                     link._BundleOffset = offset;

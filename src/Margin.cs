@@ -19,13 +19,13 @@ namespace Northwoods.Go
 
         #region properties
         /// <summary>The space above.</summary>
-        public double Top { get; set; }
+        public double Top { get; }
         /// <summary>The space on the right.</summary>
-        public double Right { get; set; }
+        public double Right { get; }
         /// <summary>The space below.</summary>
-        public double Bottom { get; set; }
+        public double Bottom { get; }
         /// <summary>The space on the left.</summary>
-        public double Left { get; set; }
+        public double Left { get; }
         #endregion
 
         #region methods

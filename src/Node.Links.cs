@@ -13,7 +13,7 @@ namespace Northwoods.Go
         private Link _LabeledLink = null;
 
         /// <summary>Gets the main port: the element whose PortId is "", or else the node itself.</summary>
-        public GraphObject Port => Elements?.Select(e => FindPortElement(e, "")).FirstOrDefault(e => e != null) ?? this;
+        public GraphObject Port => FindInVisualTree(e => e != this && e.PortId == "") ?? this;
 
         /// <summary>Gets all the links that come into or go out of this node.</summary>
         public IEnumerable<Link> LinksConnected => _LinksConnected;
@@ -58,27 +58,12 @@ namespace Northwoods.Go
         /// <summary>Gets whether the tree below this node is expanded; there are no collapsible trees, so it always is.</summary>
         public bool IsTreeExpanded => true;
 
-        // the element (or the node) whose PortId is pid, depth first
-        private static GraphObject FindPortElement(GraphObject obj, string pid)
-        {
-            if (obj.PortId == pid) return obj;
-            if (obj is Panel panel && panel.Elements != null)
-            {
-                foreach (GraphObject elt in panel.Elements)
-                {
-                    GraphObject found = FindPortElement(elt, pid);
-                    if (found != null) return found;
-                }
-            }
-            return null;
-        }
-
-        // the port named pid, falling back to the main port
+        // the element (or the node) whose PortId is pid, depth first, falling back to the main port
         internal GraphObject FindPort(string pid)
         {
             if (!string.IsNullOrEmpty(pid))
             {
-                GraphObject port = FindPortElement(this, pid);
+                GraphObject port = FindInVisualTree(e => e.PortId == pid);
                 if (port != null) return port;
             }
             return Port;
@@ -132,11 +117,9 @@ namespace Northwoods.Go
         /// <summary>Every connected link, except those in ignore, must be routed again.</summary>
         internal void InvalidateConnectedLinks(IEnumerable<Part>? ignore = null)
         {
-            HashSet<Part> skip = ignore as HashSet<Part> ?? (ignore != null ? new HashSet<Part>(ignore) : null);
             foreach (Link link in _LinksConnected.ToArray())
             {
-                if (skip != null && skip.Contains(link)) continue;
-                link.InvalidateRoute();
+                if (ignore == null || !ignore.Contains(link)) link.InvalidateRoute();
             }
         }
 

@@ -6,7 +6,6 @@ namespace Northwoods.Go
     [Flags]
     internal enum NodeFlags
     {
-        None = 0,
         ComputesBoundsAfterDrag = 1 << 0,
         ComputesBoundsIncludingLinks = 1 << 1,
         ComputesBoundsIncludingLocation = 1 << 2,

@@ -364,16 +364,7 @@ namespace Northwoods.Go
         /// <summary>Finds the element with the given Name at any depth, or null.</summary>
         public GraphObject FindElement(string name)
         {
-            foreach (var e in _Elements)
-            {
-                if (e.Name == name) return e;
-                if (e is Panel p)
-                {
-                    var found = p.FindElement(name);
-                    if (found != null) return found;
-                }
-            }
-            return null;
+            return FindInVisualTree(e => e != this && e.Name == name);
         }
 
         /// <summary>Finds this panel or the first element at any depth that pred accepts, or null.</summary>
@@ -499,11 +490,7 @@ namespace Northwoods.Go
             if (clips)
             {
                 main = FindMainElement();
-                var mb = main.ActualBounds;
-                context.Save();
-                context.BeginPath();
-                context.Rect(mb.X, mb.Y, mb.Width, mb.Height);
-                context.Clip();
+                _SaveAndClip(context, main.ActualBounds);
             }
             foreach (var e in _Elements)
             {
@@ -543,20 +530,18 @@ namespace Northwoods.Go
             foreach (var rd in _RowDefs.Values)
             {
                 if (rd.Row == firstRow || rd.ActualHeight == 0) continue;
-                var stroke = rd.SeparatorStroke ?? _DefaultRowSeparatorStroke;
                 double sw = _RowSeparatorWidth(rd);
-                if (stroke == null || sw <= 0) continue;
+                if (sw <= 0) continue;
                 double y = top + rd.ActualY + sw / 2;
-                _StrokeLine(ctx, stroke, sw, rd.SeparatorDashArray, left, y, left + w, y);
+                _StrokeLine(ctx, rd.SeparatorStroke ?? _DefaultRowSeparatorStroke, sw, rd.SeparatorDashArray, left, y, left + w, y);
             }
             foreach (var cd in _ColDefs.Values)
             {
                 if (cd.Column == firstCol || cd.ActualWidth == 0) continue;
-                var stroke = cd.SeparatorStroke ?? _DefaultColumnSeparatorStroke;
                 double sw = _ColumnSeparatorWidth(cd);
-                if (stroke == null || sw <= 0) continue;
+                if (sw <= 0) continue;
                 double x = left + cd.ActualX + sw / 2;
-                _StrokeLine(ctx, stroke, sw, cd.SeparatorDashArray, x, top, x, top + h);
+                _StrokeLine(ctx, cd.SeparatorStroke ?? _DefaultColumnSeparatorStroke, sw, cd.SeparatorDashArray, x, top, x, top + h);
             }
         }
 
@@ -572,24 +557,12 @@ namespace Northwoods.Go
             return double.IsNaN(cd.SeparatorStrokeWidth) ? _DefaultColumnSeparatorStrokeWidth : cd.SeparatorStrokeWidth;
         }
 
-        private static void _FillRect(IDrawingContext ctx, Brush brush, Rect r)
-        {
-            _SetBrush(ctx, brush, r, true);
-            ctx.BeginPath();
-            ctx.Rect(r.X, r.Y, r.Width, r.Height);
-            ctx.Fill();
-        }
-
         private static void _StrokeLine(IDrawingContext ctx, Brush brush, double sw, float[] dash, double x0, double y0, double x1, double y1)
         {
-            _SetBrush(ctx, brush, new Rect(Math.Min(x0, x1), Math.Min(y0, y1), Math.Abs(x1 - x0), Math.Abs(y1 - y0)), false);
-            ctx.LineWidth = sw;
-            if (dash != null) { ctx.DisableDash(); ctx.EnableDash(dash, 0, (float)sw); }
             ctx.BeginPath();
             ctx.MoveTo(x0, y0);
             ctx.LineTo(x1, y1);
-            ctx.Stroke();
-            if (dash != null) ctx.DisableDash();
+            _StrokePath(ctx, brush, new Rect(Math.Min(x0, x1), Math.Min(y0, y1), Math.Abs(x1 - x0), Math.Abs(y1 - y0)), sw, dash, 0);
         }
         #endregion
 

@@ -10,16 +10,17 @@ namespace Northwoods.Go
         /// <summary>Measures the children and writes the union of their bounds (in the panel's coordinates, without padding) into union.</summary>
         public virtual void Measure(Panel panel, double width, double height, IList<GraphObject> children, ref Rect union, double minw, double minh)
         {
-            bool first = true;
+            union = Rect.NoRect;
             foreach (var ch in children)
             {
                 if (!ch.Visible) continue;
                 ch.Measure(double.PositiveInfinity, double.PositiveInfinity);
-                var r = _MarginBox(ch);
-                union = first ? r : union.Union(r);
-                first = false;
+                var p = _PositionOf(ch);
+                var m = ch.Margin;
+                var mb = ch.MeasuredBounds;
+                union = union.Union(new Rect(p.X - m.Left, p.Y - m.Top, Math.Max(mb.Width + m.Left + m.Right, 0), Math.Max(mb.Height + m.Top + m.Bottom, 0)));
             }
-            if (first) union = new Rect(0, 0, 0, 0);
+            if (!union.IsReal()) union = new Rect(0, 0, 0, 0);
         }
 
         /// <summary>Arranges each child at its Position, shifted so that the union's corner meets the panel's padding.</summary>
@@ -29,22 +30,17 @@ namespace Northwoods.Go
             foreach (var ch in children)
             {
                 if (!ch.Visible) continue;
-                var r = _MarginBox(ch);
-                var m = ch.Margin;
+                var p = _PositionOf(ch);
                 var mb = ch.MeasuredBounds;
-                ch.Arrange(r.X + m.Left - union.X + pad.Left, r.Y + m.Top - union.Y + pad.Top, mb.Width, mb.Height);
+                ch.Arrange(p.X - union.X + pad.Left, p.Y - union.Y + pad.Top, mb.Width, mb.Height);
             }
         }
 
-        // the child's measured bounds at its Position, grown by its margin
-        private static Rect _MarginBox(GraphObject ch)
+        // the child's Position, 0 where it has none
+        private static Point _PositionOf(GraphObject ch)
         {
             var p = ch.Position;
-            var m = ch.Margin;
-            var mb = ch.MeasuredBounds;
-            double x = Util.IsFinite(p.X) ? p.X : 0;
-            double y = Util.IsFinite(p.Y) ? p.Y : 0;
-            return new Rect(x - m.Left, y - m.Top, Math.Max(mb.Width + m.Left + m.Right, 0), Math.Max(mb.Height + m.Top + m.Bottom, 0));
+            return new Point(Util.IsFinite(p.X) ? p.X : 0, Util.IsFinite(p.Y) ? p.Y : 0);
         }
     }
 }

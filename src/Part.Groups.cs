@@ -49,8 +49,7 @@ namespace Northwoods.Go
         // a member's bounds changed: the containing group's placeholder has to measure again
         internal void InvalidateContainingGroup()
         {
-            Placeholder? ph = _ContainingGroup?.Placeholder;
-            if (ph != null) ph.InvalidateMeasure(false);
+            _ContainingGroup?.Placeholder?.InvalidateMeasure(false);
         }
 
         // the part is being removed from its diagram: it leaves its containing group

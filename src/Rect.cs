@@ -42,9 +42,6 @@ namespace Northwoods.Go
         /// <summary>True if the position and size are all finite numbers.</summary>
         public bool IsReal() { return Util.IsFinite(X) && Util.IsFinite(Y) && Util.IsFinite(Width) && Util.IsFinite(Height); }
 
-        /// <summary>Returns this rectangle moved by dx and dy.</summary>
-        public Rect Offset(double dx, double dy) { return new Rect(X + dx, Y + dy, Width, Height); }
-
         /// <summary>Returns this rectangle grown by w on the left and right and by h on the top and bottom (negative values shrink it, not below zero size).</summary>
         public Rect Inflate(double w, double h)
         {
@@ -66,9 +63,6 @@ namespace Northwoods.Go
             double y1 = Math.Min(Y + Height, y + h);
             return new Rect(x0, y0, Math.Max(0, x1 - x0), Math.Max(0, y1 - y0));
         }
-
-        /// <summary>Returns the overlap of this rectangle with r.</summary>
-        public Rect Intersect(Rect r) { return Intersect(r.X, r.Y, r.Width, r.Height); }
 
         /// <summary>True if this rectangle and r overlap or touch.</summary>
         public bool Intersects(Rect r)

@@ -162,19 +162,7 @@ namespace Northwoods.Go
                 _SetBrush(context, _Fill, nb, true);
                 context.Fill();
             }
-            if (_Stroke != null && _StrokeWidth > 0)
-            {
-                _SetBrush(context, _Stroke, nb, false);
-                context.LineWidth = _StrokeWidth;
-                var dash = _StrokeDashArray;
-                if (dash != null)
-                {
-                    context.DisableDash();
-                    context.EnableDash(dash, _StrokeDashOffset, (float)_StrokeWidth);
-                }
-                context.Stroke();
-                if (dash != null) context.DisableDash();
-            }
+            if (_Stroke != null && _StrokeWidth > 0) _StrokePath(context, _Stroke, nb, _StrokeWidth, _StrokeDashArray, _StrokeDashOffset);
         }
 
         // Builds the outline as the context's current path; returns whether it is closed.

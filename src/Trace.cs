@@ -4,7 +4,7 @@ namespace Northwoods.Go
     /// The library's messages: Error, Warn and Debug write to System.Diagnostics.Trace (and Error and
     /// Warn also to the console's error stream) and go on; RangeError throws.
     /// </summary>
-    internal static partial class Trace
+    internal static class Trace
     {
         /// <summary>Writes a debugging message.</summary>
         public static void Debug(string msg) { System.Diagnostics.Trace.WriteLine("Debug: " + msg); }

@@ -4,7 +4,7 @@ namespace Northwoods.Go
     /// A 2D affine matrix: a point (x, y) maps to (M11*x + M21*y + Dx, M12*x + M22*y + Dy).
     /// Rotate, Scale and Translate multiply onto the right, so they apply before the existing transform.
     /// </summary>
-    public partial class Transform
+    public class Transform
     {
         /// <summary>Creates an identity transform.</summary>
         public Transform() { Reset(); }
@@ -99,11 +99,10 @@ namespace Northwoods.Go
         public Rect TransformRect(Rect r)
         {
             var p1 = TransformPoint(new Point(r.X, r.Y));
-            var b = new Rect(p1.X, p1.Y, 0, 0);
-            b = b.UnionNoCheck(M11 * (r.X + r.Width) + M21 * r.Y + Dx, M12 * (r.X + r.Width) + M22 * r.Y + Dy, 0, 0);
-            b = b.UnionNoCheck(M11 * r.X + M21 * (r.Y + r.Height) + Dx, M12 * r.X + M22 * (r.Y + r.Height) + Dy, 0, 0);
-            b = b.UnionNoCheck(M11 * (r.X + r.Width) + M21 * (r.Y + r.Height) + Dx, M12 * (r.X + r.Width) + M22 * (r.Y + r.Height) + Dy, 0, 0);
-            return b;
+            var p2 = TransformPoint(new Point(r.Right, r.Y));
+            var p3 = TransformPoint(new Point(r.X, r.Bottom));
+            var p4 = TransformPoint(new Point(r.Right, r.Bottom));
+            return new Rect(p1.X, p1.Y, 0, 0).UnionNoCheck(p2.X, p2.Y, 0, 0).UnionNoCheck(p3.X, p3.Y, 0, 0).UnionNoCheck(p4.X, p4.Y, 0, 0);
         }
         #endregion
     }

@@ -6,6 +6,6 @@ namespace Northwoods.Go
     public partial class UndoManager
     {
         /// <summary>Gets whether an undo or redo is running; always false, as there is no undo.</summary>
-        public bool IsUndoingRedoing { get; internal set; }
+        public bool IsUndoingRedoing { get; }
     }
 }

@@ -1,6 +1,6 @@
 namespace Northwoods.Go
 {
-    internal static partial class Util
+    internal static class Util
     {
         /// <summary>True if d is neither NaN nor infinite.</summary>
         public static bool IsFinite(double d) { return !double.IsNaN(d) && !double.IsInfinity(d); }

@@ -23,6 +23,8 @@ namespace Northwoods.Go.Tests
             public override void WriteLine(string message) { Lines.Add(message); }
         }
 
+        private static string ColorOf(Brush brush) => (brush?.Paint as SolidPaint)?.Color;
+
         private static (Node node, Shape shape, TextBlock text) MakeBoundNode()
         {
             var shape = new Shape("RoundedRectangle") { Width = 80, Height = 40 };
@@ -50,7 +52,7 @@ namespace Northwoods.Go.Tests
             Application.DoEvents();
 
             Assert.Equal("Alpha", text.Text);
-            Assert.Equal("red", shape.Fill.Color);
+            Assert.Equal("red", ColorOf(shape.Fill));
             using (var bmp = new System.Drawing.Bitmap(control.Width, control.Height))
             {
                 control.DrawToBitmap(bmp, new System.Drawing.Rectangle(0, 0, control.Width, control.Height));
@@ -90,7 +92,7 @@ namespace Northwoods.Go.Tests
             diagram.Add(node);
 
             Assert.Equal(42, shape.Width);
-            Assert.Equal("green", shape.Stroke.Color);
+            Assert.Equal("green", ColorOf(shape.Stroke));
             Assert.Equal("a", text.Text);
             text.Text = "b";
             Assert.Equal("B2", data["name"]);
@@ -128,7 +130,7 @@ namespace Northwoods.Go.Tests
             Assert.Contains(collector.Lines, l => l.Contains("Error") && l.Contains("frozen"));
             node.Data = new Item { Name = "B", Color = "blue" };
             Assert.Equal("B", text.Text);
-            Assert.NotEqual("blue", text.Stroke?.Color);
+            Assert.NotEqual("blue", ColorOf(text.Stroke));
         }
 
         [Fact]
@@ -151,7 +153,7 @@ namespace Northwoods.Go.Tests
         {
             var shape = new Shape();
             shape.Set("Fill", "red").Set(new { Width = 30, StrokeWidth = 3 });
-            Assert.Equal("red", shape.Fill.Color);
+            Assert.Equal("red", ColorOf(shape.Fill));
             Assert.Equal(30, shape.Width);
             Assert.Equal(3, shape.StrokeWidth);
 

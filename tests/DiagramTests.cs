@@ -16,6 +16,16 @@ namespace Northwoods.Go.Tests
             return node;
         }
 
+        // a form of the given width showing a new 300x200 control at its top-left
+        private static Form Show<T>(out T control, int width = 320) where T : Control, new()
+        {
+            control = new T { Bounds = new System.Drawing.Rectangle(0, 0, 300, 200) };
+            var form = new Form { ClientSize = new System.Drawing.Size(width, 220) };
+            form.Controls.Add(control);
+            form.Show();
+            return form;
+        }
+
         private static void Pump(Control control)
         {
             for (int i = 0; i < 5; i++) Application.DoEvents();
@@ -42,10 +52,7 @@ namespace Northwoods.Go.Tests
         [Fact]
         public void J1_DiagramControlShowsNodes()
         {
-            using var form = new Form { ClientSize = new System.Drawing.Size(320, 220) };
-            var control = new DiagramControl { Bounds = new System.Drawing.Rectangle(0, 0, 300, 200) };
-            form.Controls.Add(control);
-            form.Show();
+            using var form = Show(out DiagramControl control);
             var d = control.Diagram;
             d.Add(MakeNode("red", 20, 20));
             d.Add(MakeNode("blue", 120, 80));
@@ -59,10 +66,7 @@ namespace Northwoods.Go.Tests
         [Fact]
         public void J2_WideDocumentShowsHorizontalBarAndScrolls()
         {
-            using var form = new Form { ClientSize = new System.Drawing.Size(320, 220) };
-            var control = new DiagramControl { Bounds = new System.Drawing.Rectangle(0, 0, 300, 200) };
-            form.Controls.Add(control);
-            form.Show();
+            using var form = Show(out DiagramControl control);
             var d = control.Diagram;
             d.Add(MakeNode("red", 20, 20));
             d.Add(MakeNode("blue", 700, 20));
@@ -82,12 +86,9 @@ namespace Northwoods.Go.Tests
         [Fact]
         public void J6_OverviewShowsObservedNodeAndViewport()
         {
-            using var form = new Form { ClientSize = new System.Drawing.Size(520, 220) };
-            var control = new DiagramControl { Bounds = new System.Drawing.Rectangle(0, 0, 300, 200) };
+            using var form = Show(out DiagramControl control, 520);
             var ovc = new OverviewControl { Bounds = new System.Drawing.Rectangle(310, 0, 200, 150) };
-            form.Controls.Add(control);
             form.Controls.Add(ovc);
-            form.Show();
             var d = control.Diagram;
             d.Add(MakeNode("red", 0, 0, 400, 300));
             var ov = (Overview)ovc.Diagram;
@@ -109,10 +110,7 @@ namespace Northwoods.Go.Tests
         [Fact]
         public void J7_GdiPlusControlDrawsIntoItsBitmap()
         {
-            using var form = new Form { ClientSize = new System.Drawing.Size(320, 220) };
-            var control = new DiagramControlGdiPlus { Bounds = new System.Drawing.Rectangle(0, 0, 300, 200) };
-            form.Controls.Add(control);
-            form.Show();
+            using var form = Show(out DiagramControlGdiPlus control);
             var d = control.Diagram;
             d.Add(MakeNode("red", 20, 20));
             d.Add(MakeNode("blue", 120, 80));
@@ -188,10 +186,7 @@ namespace Northwoods.Go.Tests
         [Fact]
         public void DocumentBoundsFollowMovedPartAndScrollModeClamps()
         {
-            using var form = new Form { ClientSize = new System.Drawing.Size(320, 220) };
-            var control = new DiagramControl { Bounds = new System.Drawing.Rectangle(0, 0, 300, 200) };
-            form.Controls.Add(control);
-            form.Show();
+            using var form = Show(out DiagramControl control);
             var d = control.Diagram;
             var n = MakeNode("red", 0, 0);
             d.Add(n);

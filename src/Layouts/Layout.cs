@@ -3,15 +3,13 @@ namespace Northwoods.Go.Layouts
     /// <summary>
     /// A Layout positions the parts of a <see cref="Diagram"/> or the members of a <see cref="Group"/>.
     /// This base layout places the parts that have no real <see cref="Part.Location"/> in rows,
-    /// left to right, wrapping at <see cref="WrappingWidth"/>, below the parts that already have one.
+    /// left to right, wrapping at the diagram's viewport width, below the parts that already have one.
     /// </summary>
     public class Layout
     {
         private Diagram? _Diagram = null;
-        private Group? _Group = null;
-        private bool _IsValidLayout = false;
-        private Size _Spacing = new Size(10, 10);
-        private double _WrappingWidth = double.NaN;
+        // the space between parts in a row and between rows
+        private const double Spacing = 10;
 
         /// <summary>
         /// Constructs a Layout that places unlocated parts in rows.
@@ -25,8 +23,8 @@ namespace Northwoods.Go.Layouts
         {
             Layout copy = (Layout)MemberwiseClone();
             copy._Diagram = null;
-            copy._Group = null;
-            copy._IsValidLayout = false;
+            copy.Group = null;
+            copy.IsValidLayout = false;
             return copy;
         }
 
@@ -37,59 +35,19 @@ namespace Northwoods.Go.Layouts
         /// </summary>
         public Diagram Diagram
         {
-            get { return _Diagram ?? _Group?.Diagram; }
+            get { return _Diagram ?? Group?.Diagram; }
             set { _Diagram = value; }
         }
 
         /// <summary>
         /// Gets or sets the group whose members this layout places, or null for the diagram's layout.
         /// </summary>
-        public Group Group
-        {
-            get { return _Group; }
-            set { _Group = value; }
-        }
+        public Group Group { get; set; }
 
         /// <summary>
-        /// Gets or sets whether this layout has been performed since it was last invalidated.
+        /// Gets whether this layout has been performed since it was last invalidated.
         /// </summary>
-        public bool IsValidLayout
-        {
-            get { return _IsValidLayout; }
-            set { _IsValidLayout = value; }
-        }
-
-        /// <summary>
-        /// Gets or sets the space between parts in a row and between rows; the default is 10x10.
-        /// </summary>
-        public Size Spacing
-        {
-            get { return _Spacing; }
-            set
-            {
-                if (_Spacing != value)
-                {
-                    _Spacing = value;
-                    InvalidateLayout();
-                }
-            }
-        }
-
-        /// <summary>
-        /// Gets or sets the width at which a row wraps; NaN (the default) uses the diagram's viewport width.
-        /// </summary>
-        public double WrappingWidth
-        {
-            get { return _WrappingWidth; }
-            set
-            {
-                if (!_WrappingWidth.Equals(value))
-                {
-                    _WrappingWidth = value;
-                    InvalidateLayout();
-                }
-            }
-        }
+        public bool IsValidLayout { get; private set; }
 
         #endregion
 
@@ -100,7 +58,7 @@ namespace Northwoods.Go.Layouts
         /// </summary>
         public void InvalidateLayout()
         {
-            _IsValidLayout = false;
+            IsValidLayout = false;
             Diagram? diagram = Diagram;
             if (diagram != null)
             {
@@ -127,21 +85,20 @@ namespace Northwoods.Go.Layouts
                 }
                 else
                 {
-                    Rect b = part.ActualBounds;
-                    occupied = occupied.IsReal() ? occupied.Union(b) : b;
+                    occupied = occupied.Union(part.ActualBounds);
                 }
             }
-            _IsValidLayout = true;
+            IsValidLayout = true;
             if (unlocated.Count == 0) return;
 
             // start at the left edge, below the located parts; a group's members otherwise start
             // at the group's location, or at the origin when the group has none yet
             double startx = 0, starty = 0;
-            Group? group = _Group;
+            Group? group = Group;
             if (occupied.IsReal())
             {
                 startx = occupied.X;
-                starty = occupied.Bottom + _Spacing.Height;
+                starty = occupied.Bottom + Spacing;
             }
             else if (group != null && group.Location.IsReal())
             {
@@ -154,13 +111,9 @@ namespace Northwoods.Go.Layouts
                 group.NeedsLocation = true;
             }
 
-            double wrap = _WrappingWidth;
-            if (double.IsNaN(wrap))
-            {
-                Diagram? diagram = Diagram;
-                Rect vb = diagram != null && diagram.Control != null ? diagram.ViewportBounds : default(Rect);
-                wrap = vb.Width > 0 ? vb.Width : double.PositiveInfinity;
-            }
+            Diagram? diagram = Diagram;
+            Rect vb = diagram != null && diagram.Control != null ? diagram.ViewportBounds : default(Rect);
+            double wrap = vb.Width > 0 ? vb.Width : double.PositiveInfinity;
 
             double x = startx, y = starty, rowh = 0;
             foreach (Part part in unlocated)
@@ -171,12 +124,12 @@ namespace Northwoods.Go.Layouts
                 if (x > startx && x + w > startx + wrap)
                 {
                     x = startx;
-                    y += rowh + _Spacing.Height;
+                    y += rowh + Spacing;
                     rowh = 0;
                 }
                 part.Move(new Point(x, y));
                 if (part is Group pg) pg.NeedsLocation = false;
-                x += w + _Spacing.Width;
+                x += w + Spacing;
                 rowh = Math.Max(rowh, h);
             }
         }

@@ -15,7 +15,7 @@ namespace Northwoods.Go.Models
     /// A binding with a back conversion is two-way: a change of the target property is written back to the data.
     /// An empty source property name binds to the whole data object.
     /// </remarks>
-    public partial class Binding
+    public class Binding
     {
         private readonly string _TargetProperty;
         private readonly string _SourceProperty;
@@ -54,14 +54,8 @@ namespace Northwoods.Go.Models
             return conv == null ? null : (val, data) => conv(val);
         }
 
-        /// <summary>Gets the name of the property that is set on the target object.</summary>
-        public string TargetProperty => _TargetProperty;
-
         /// <summary>Gets the name of the data property that is read; empty for the whole data object.</summary>
         public string SourceProperty => _SourceProperty;
-
-        // Whether changes of the target property are written back to the data.
-        internal bool IsTwoWay => _BackConverter != null;
 
         /// <summary>
         /// Sets the target property of obj from the data, through the conversion.
@@ -94,7 +88,7 @@ namespace Northwoods.Go.Models
         /// <summary>Describes this binding's target and source properties.</summary>
         public override string ToString()
         {
-            return "Binding(" + _TargetProperty + ":" + _SourceProperty + (IsTwoWay ? " TwoWay" : "") + ")";
+            return "Binding(" + _TargetProperty + ":" + _SourceProperty + (_BackConverter != null ? " TwoWay" : "") + ")";
         }
     }
 }

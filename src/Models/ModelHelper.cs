@@ -6,7 +6,7 @@ namespace Northwoods.Go.Models
     /// Reads and writes named properties of target objects and data objects (objects with public properties, or
     /// IDictionary&lt;string, object&gt;), converting a value to the property's type when it is not already of it.
     /// </summary>
-    internal static partial class ModelHelper
+    internal static class ModelHelper
     {
         /// <summary>
         /// Sets the named property of obj (or the key of a dictionary). An unknown property is reported
@@ -98,8 +98,8 @@ namespace Northwoods.Go.Models
         }
 
         // Converts a value to a type: an instance of it as is; null for reference and nullable types; a string
-        // through the type's TypeConverter (e.g. Brush) or as an enum name; a user-defined implicit conversion;
-        // numbers and other IConvertible values through Convert.ChangeType.
+        // through the type's TypeConverter (e.g. Brush) or as an enum name; numbers and other IConvertible values
+        // through Convert.ChangeType.
         private static bool TryConvert(object value, Type type, out object result)
         {
             result = value;
@@ -115,14 +115,6 @@ namespace Northwoods.Go.Models
                 }
                 if (value is IConvertible) { result = Enum.ToObject(target, Convert.ChangeType(value, Enum.GetUnderlyingType(target), CultureInfo.InvariantCulture)); return true; }
                 return false;
-            }
-            foreach (var m in target.GetMethods(BindingFlags.Public | BindingFlags.Static).Concat(vtype.GetMethods(BindingFlags.Public | BindingFlags.Static)))
-            {
-                if (m.Name == "op_Implicit" && m.ReturnType == target && m.GetParameters()[0].ParameterType.IsAssignableFrom(vtype))
-                {
-                    result = m.Invoke(null, new[] { value });
-                    return true;
-                }
             }
             var converter = TypeDescriptor.GetConverter(target);
             if (converter != null && converter.CanConvertFrom(vtype))

@@ -93,10 +93,9 @@ namespace Northwoods.Go.PanelLayouts
         // a moved toward b by d, but not past b
         private static Point MoveToward(Point a, Point b, double d)
         {
-            double len = Math.Sqrt((b.X - a.X) * (b.X - a.X) + (b.Y - a.Y) * (b.Y - a.Y));
+            double len = Link.Distance(a, b);
             if (len == 0) return a;
-            double f = Math.Min(d / len, 1);
-            return new Point(a.X + (b.X - a.X) * f, a.Y + (b.Y - a.Y) * f);
+            return Link.Lerp(a, b, Math.Min(d / len, 1));
         }
 
         // the closed triangle of an arrowhead whose tip is at the end (or at the start) of the route,
@@ -110,7 +109,7 @@ namespace Northwoods.Go.PanelLayouts
             Point prev = tip;
             for (int i = 1; i < n && prev.EqualsApprox(tip); i++) prev = atend ? pts[n - 1 - i] : pts[i];
             double dx = tip.X - prev.X, dy = tip.Y - prev.Y;
-            double len = Math.Sqrt(dx * dx + dy * dy);
+            double len = Link.Distance(prev, tip);
             if (len == 0) return tri;
             dx /= len;
             dy /= len;

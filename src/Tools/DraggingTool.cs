@@ -206,7 +206,7 @@ namespace Northwoods.Go.Tools
             foreach (var p in parts.ToList()) Gather(p);
             _DraggedParts = _DraggedInfos
                 .Select(kv => new DraggingNodeInfoPair(kv.Key, kv.Value, FindGroupInfo(kv.Key)))
-                .OrderBy(pair => Depth(pair.Node))
+                .OrderBy(pair => Diagram.Depth(pair.Node))
                 .ToList();
         }
 
@@ -218,13 +218,6 @@ namespace Northwoods.Go.Tools
                 if (_DraggedInfos.TryGetValue(g, out var info)) return info;
             }
             return null;
-        }
-
-        private static int Depth(Part part)
-        {
-            var d = 0;
-            for (var g = part.ContainingGroup; g != null; g = g.ContainingGroup) d++;
-            return d;
         }
 
         private static void MovePart(Part part, Point p)

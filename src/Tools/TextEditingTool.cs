@@ -15,7 +15,6 @@ namespace Northwoods.Go.Tools
         #region fields
 
         private TextEditorControl _Editor;
-        private bool _EditorShown;
 
         #endregion
 
@@ -87,7 +86,6 @@ namespace Northwoods.Go.Tools
             }
             base.DoActivate();
             State = TextEditingState.Active;
-            _EditorShown = true;
             Editor.Show(TextBlock, diagram, this);
         }
 
@@ -96,11 +94,8 @@ namespace Northwoods.Go.Tools
         {
             // inactive first: hiding the editor makes it lose the focus, which must not accept again
             base.DoDeactivate();
-            if (_EditorShown)
-            {
-                _EditorShown = false;
-                Editor.Hide(Diagram, this);
-            }
+            // the editor is shown while the state is not None
+            if (State != TextEditingState.None) Editor.Hide(Diagram, this);
             State = TextEditingState.None;
             TextBlock = null;
         }

@@ -153,12 +153,7 @@ namespace Northwoods.Go.Tools
             }
             var over = obj?.FindHandlerOwner(o => o.MouseOver);
             over?.MouseOver(e, over);
-            var cursor = "";
-            for (var o = obj; o != null; o = o.Panel)
-            {
-                if (o.Cursor != "") { cursor = o.Cursor; break; }
-            }
-            diagram.CurrentCursor = cursor;
+            diagram.CurrentCursor = obj?.FindHandlerOwner(o => o.Cursor != "" ? o.Cursor : null)?.Cursor ?? "";
         }
 
         /// <summary>

@@ -1,9 +1,9 @@
 namespace Northwoods.Go.Tools
 {
     /// <summary>
-    /// The diagram's default tool: it starts the first tool of its lists that can start, and otherwise
-    /// selects and clicks, calls the hover and hold handlers, shows tooltips and context menus, and hands
-    /// keys to the <see cref="CommandHandler"/>.
+    /// The diagram's default tool: it starts the DraggingTool or the TextEditingTool when it can start, and
+    /// otherwise selects and clicks, calls the hover and hold handlers, shows tooltips and context menus, and
+    /// hands keys to the <see cref="CommandHandler"/>.
     /// </summary>
     public partial class ToolManager : Tool
     {
@@ -26,20 +26,9 @@ namespace Northwoods.Go.Tools
             Diagram = diagram;
             DraggingTool = new DraggingTool { Diagram = diagram };
             TextEditingTool = new TextEditingTool { Diagram = diagram };
-            MouseMoveTools.Add(DraggingTool);
-            MouseUpTools.Add(TextEditingTool);
         }
 
         #region properties
-
-        /// <summary>Gets the tools that may start on a mouse-down, in order.</summary>
-        public List<Tool> MouseDownTools { get; } = new List<Tool>();
-
-        /// <summary>Gets the tools that may start on a mouse-move while a button is down, in order.</summary>
-        public List<Tool> MouseMoveTools { get; } = new List<Tool>();
-
-        /// <summary>Gets the tools that may start on a mouse-up, in order.</summary>
-        public List<Tool> MouseUpTools { get; } = new List<Tool>();
 
         /// <summary>Gets the tool that moves the selection and drags parts to other diagrams.</summary>
         public DraggingTool DraggingTool { get; }
@@ -52,18 +41,17 @@ namespace Northwoods.Go.Tools
         #region methods
 
         /// <summary>
-        /// Returns the tool of the given name from the three lists, or null.
+        /// Returns the tool of the given name, or null.
         /// </summary>
         public Tool FindTool(string name)
         {
-            return MouseDownTools.Concat(MouseMoveTools).Concat(MouseUpTools).FirstOrDefault(t => t.Name == name);
+            return new Tool[] { DraggingTool, TextEditingTool }.FirstOrDefault(t => t.Name == name);
         }
 
         // Makes the tool current and active when it can start.
         private bool StartTool(Tool tool)
         {
-            tool.Diagram = Diagram;
-            if (!tool.IsEnabled || !tool.CanStart()) return false;
+            if (!tool.CanStart()) return false;
             _MouseDownPending = false;
             CancelWaitAfter();
             Diagram.CurrentTool = tool;
@@ -72,37 +60,25 @@ namespace Northwoods.Go.Tools
             return true;
         }
 
-        /// <summary>Starts a mouse-down tool, or waits for a hold.</summary>
+        /// <summary>Hides tooltips and context menus and waits for a hold.</summary>
         public override void DoMouseDown()
         {
-            var diagram = Diagram;
             HideToolTip();
             HideContextMenu();
-            diagram.TapHeld = false;
+            Diagram.TapHeld = false;
             _MouseDownPending = true;
-            foreach (var tool in MouseDownTools.ToArray())
-            {
-                if (StartTool(tool))
-                {
-                    tool.DoMouseDown();
-                    return;
-                }
-            }
             StandardWaitAfter(HoldDelay, StandardMouseHold);
         }
 
-        /// <summary>Starts a mouse-move tool while a button is down, or follows the pointer and waits for a hover.</summary>
+        /// <summary>Starts the DraggingTool while a button is down, or follows the pointer and waits for a hover.</summary>
         public override void DoMouseMove()
         {
             if (_MouseDownPending)
             {
-                foreach (var tool in MouseMoveTools.ToArray())
+                if (StartTool(DraggingTool))
                 {
-                    if (StartTool(tool))
-                    {
-                        tool.DoMouseMove();
-                        return;
-                    }
+                    DraggingTool.DoMouseMove();
+                    return;
                 }
                 if (IsBeyondDragSize()) CancelWaitAfter();
                 return;
@@ -111,18 +87,15 @@ namespace Northwoods.Go.Tools
             StandardWaitAfter(HoverDelay, StandardMouseHover);
         }
 
-        /// <summary>Starts a mouse-up tool, or selects and clicks.</summary>
+        /// <summary>Starts the TextEditingTool, or selects and clicks.</summary>
         public override void DoMouseUp()
         {
             CancelWaitAfter();
             _MouseDownPending = false;
-            foreach (var tool in MouseUpTools.ToArray())
+            if (StartTool(TextEditingTool))
             {
-                if (StartTool(tool))
-                {
-                    tool.DoMouseUp();
-                    return;
-                }
+                TextEditingTool.DoMouseUp();
+                return;
             }
             StandardMouseSelect();
             StandardMouseClick();

@@ -24,7 +24,6 @@ namespace Northwoods.Go.WinForms
         private string _FillStyle;
         private string _StrokeStyle;
         private Font _Font = new Font();
-        private double _GlobalAlpha = 1;
         private CompositeOperation _CompositeOperation;
         private float[] _CurrentLineDash;
         private float _LineDashOffset;
@@ -111,7 +110,7 @@ namespace Northwoods.Go.WinForms
             set
             {
                 _FillStyle = value?.Trim();
-                _FillColor = _ToSKColor(_FillStyle);
+                _FillColor = PlatformConverters.StringToColor(_FillStyle);
                 _FillPaint.Shader = null;
             }
         }
@@ -122,7 +121,7 @@ namespace Northwoods.Go.WinForms
             set
             {
                 _StrokeStyle = value?.Trim();
-                _StrokeColor = _ToSKColor(_StrokeStyle);
+                _StrokeColor = PlatformConverters.StringToColor(_StrokeStyle);
                 _StrokePaint.Shader = null;
             }
         }
@@ -160,11 +159,7 @@ namespace Northwoods.Go.WinForms
             set => _StrokePaint.StrokeMiter = (float)value;
         }
 
-        public double GlobalAlpha
-        {
-            get => _GlobalAlpha;
-            set => _GlobalAlpha = value;
-        }
+        public double GlobalAlpha { get; set; } = 1;
 
         public CompositeOperation GlobalCompositeOperation
         {
@@ -186,7 +181,7 @@ namespace Northwoods.Go.WinForms
         private SKPaint _Ready(SKPaint paint, SKColor color)
         {
             var c = paint.Shader != null ? SKColors.White : color;
-            paint.Color = c.WithAlpha((byte)Math.Round(c.Alpha * Math.Max(0, Math.Min(1, _GlobalAlpha))));
+            paint.Color = c.WithAlpha((byte)Math.Round(c.Alpha * Math.Max(0, Math.Min(1, GlobalAlpha))));
             return paint;
         }
         #endregion
@@ -221,7 +216,7 @@ namespace Northwoods.Go.WinForms
             using (var sp = paint.Clone())
             {
                 sp.Shader = null;
-                _Ready(sp, _ToSKColor(ShadowColor));
+                _Ready(sp, PlatformConverters.StringToColor(ShadowColor));
                 if (ShadowBlur > 0) sp.MaskFilter = SKMaskFilter.CreateBlur(SKBlurStyle.Normal, (float)(ShadowBlur / 2 / _DocumentScale));
                 _Canvas.Save();
                 _Canvas.Translate(dx, dy);
@@ -304,15 +299,14 @@ namespace Northwoods.Go.WinForms
                 case TextAlign.Right:
                 case TextAlign.End: x -= w; break;
             }
-            if (maxWidth != null && w > maxWidth.Value)
+            bool clips = maxWidth != null && w > maxWidth.Value;
+            if (clips)
             {
                 _Canvas.Save();
                 _Canvas.ClipRect(new SKRect((float)x, (float)y - font.Size, (float)(x + maxWidth.Value), (float)baselineY + font.Size));
-                _Canvas.DrawText(text, (float)x, (float)baselineY, font, _Ready(_FillPaint, _FillColor));
-                _Canvas.Restore();
-                return;
             }
             _Canvas.DrawText(text, (float)x, (float)baselineY, font, _Ready(_FillPaint, _FillColor));
+            if (clips) _Canvas.Restore();
         }
 
         public void FillText(string text, float x, float y, float? maxWidth = null)
@@ -405,7 +399,7 @@ namespace Northwoods.Go.WinForms
         {
             if (_Shaders[grad.UID] != null || stops == null || stops.Count == 0) return;
             var sorted = new SortedDictionary<float, string>(stops);
-            var colors = sorted.Values.Select(s => _ToSKColor(s)).ToArray();
+            var colors = sorted.Values.Select(PlatformConverters.StringToColor).ToArray();
             var pos = sorted.Keys.ToArray();
             var d = _GradientDefs[grad.UID];
             _Shaders[grad.UID] = d.radial

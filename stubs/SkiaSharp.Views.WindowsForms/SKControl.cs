@@ -26,9 +26,6 @@ namespace SkiaSharp.Views.Desktop
     /// <summary>The size of the surface that the last paint drew.</summary>
     public SKSize CanvasSize { get; private set; }
 
-    /// <summary>Raised after OnPaintSurface with the same arguments.</summary>
-    public event EventHandler<SKPaintSurfaceEventArgs> PaintSurface;
-
     protected override void OnPaint(PaintEventArgs e)
     {
       base.OnPaint(e);
@@ -40,17 +37,14 @@ namespace SkiaSharp.Views.Desktop
       using (var surface = SKSurface.Create(info, data.Scan0, data.Stride))
       {
         CanvasSize = new SKSize(w, h);
-        var args = new SKPaintSurfaceEventArgs(surface, info);
-        OnPaintSurface(args);
+        OnPaintSurface(new SKPaintSurfaceEventArgs(surface));
         surface.Canvas.Flush();
       }
       bmp.UnlockBits(data);
       e.Graphics.DrawImageUnscaled(bmp, 0, 0);
     }
 
-    protected virtual void OnPaintSurface(SKPaintSurfaceEventArgs e)
-    {
-      PaintSurface?.Invoke(this, e);
-    }
+    /// <summary>Draws on the surface; the control's subclass does the drawing.</summary>
+    protected virtual void OnPaintSurface(SKPaintSurfaceEventArgs e) { }
   }
 }

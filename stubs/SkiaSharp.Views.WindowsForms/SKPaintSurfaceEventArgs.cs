@@ -5,13 +5,8 @@ namespace SkiaSharp.Views.Desktop
 {
   public class SKPaintSurfaceEventArgs : EventArgs
   {
-    public SKPaintSurfaceEventArgs(SKSurface surface, SKImageInfo info)
-    {
-      Surface = surface;
-      Info = info;
-    }
+    public SKPaintSurfaceEventArgs(SKSurface surface) { Surface = surface; }
 
     public SKSurface Surface { get; }
-    public SKImageInfo Info { get; }
   }
 }
