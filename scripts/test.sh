@@ -7,6 +7,8 @@ need=()
 command -v mono >/dev/null || need+=(mono-complete)
 command -v xvfb-run >/dev/null || need+=(xvfb)
 [ -e /usr/lib/libgdiplus.so ] || [ -e /usr/lib/libgdiplus.so.0 ] || ls /usr/lib/*/libgdiplus.so* >/dev/null 2>&1 || need+=(libgdiplus)
+# text is measured and drawn with the system's fonts
+[ -n "$(fc-list 2>/dev/null)" ] || need+=(fontconfig fonts-dejavu-core)
 if [ ${#need[@]} -gt 0 ]; then
   SUDO=""; [ "$(id -u)" -eq 0 ] || SUDO=sudo
   $SUDO apt-get update
