@@ -5,7 +5,7 @@ namespace Northwoods.Go
     /// SkiaSharp (ContextSkiaSharp) or GDI+ (ContextGdiPlus) draws.
     /// </summary>
     /// <remarks>
-    /// Rotate, Scale, Translate, Transform and SetTransform change <see cref="_CachedTransform"/>, which reaches
+    /// Scale, Translate, Transform and SetTransform change <see cref="_CachedTransform"/>, which reaches
     /// the surface when <see cref="CommitTransform"/> runs. Save and Restore keep the surface's clip and
     /// committed transform.
     /// </remarks>
@@ -37,43 +37,10 @@ namespace Northwoods.Go
         Font Font { get; set; }
         /// <summary>How FillText aligns text at its x.</summary>
         TextAlign TextAlign { get; set; }
-        /// <summary>The text baseline.</summary>
-        TextBaseline TextBaseline { get; set; }
         /// <summary>The width of strokes.</summary>
         double LineWidth { get; set; }
-        /// <summary>The ends of strokes.</summary>
-        LineCap LineCap { get; set; }
-        /// <summary>The corners of strokes.</summary>
-        LineJoin LineJoin { get; set; }
-        /// <summary>The miter limit of stroke corners.</summary>
-        double MiterLimit { get; set; }
         /// <summary>The opacity (0 to 1) of what is drawn next.</summary>
         double GlobalAlpha { get; set; }
-        /// <summary>How drawing combines with what is already there.</summary>
-        CompositeOperation GlobalCompositeOperation { get; set; }
-        /// <summary>Whether images are smoothed when scaled.</summary>
-        bool ImageSmoothingEnabled { get; set; }
-        /// <summary>Whether FillContext clips instead of filling.</summary>
-        bool ClipInsteadOfFill { get; set; }
-        #endregion
-
-        #region shadows
-        /// <summary>The blur of shadows.</summary>
-        float ShadowBlur { get; set; }
-        /// <summary>The CSS colour of shadows.</summary>
-        string ShadowColor { get; set; }
-        /// <summary>The horizontal offset of shadows, in view units.</summary>
-        float ShadowOffsetX { get; set; }
-        /// <summary>The vertical offset of shadows, in view units.</summary>
-        float ShadowOffsetY { get; set; }
-        /// <summary>Fills and strokes draw no shadow.</summary>
-        void ShadowsOff();
-        /// <summary>Fills and strokes draw a shadow; offsets are divided by documentScale.</summary>
-        void ShadowsOn(double documentScale);
-        /// <summary>Fills and strokes draw a shadow.</summary>
-        void ShadowsOn();
-        /// <summary>Sets the shadow offsets and blur.</summary>
-        void ShadowsSet(float offsetX, float offsetY, float shadowBlur);
         #endregion
 
         #region paths and painting
@@ -87,10 +54,6 @@ namespace Northwoods.Go
         void LineTo(double x, double y);
         /// <summary>Adds a cubic Bezier curve.</summary>
         void BezierCurveTo(double cp1X, double cp1Y, double cp2X, double cp2Y, double x, double y);
-        /// <summary>Adds a quadratic Bezier curve.</summary>
-        void QuadraticCurveTo(double cpx, double cpy, double x, double y);
-        /// <summary>Adds a circular arc (angles in radians).</summary>
-        void Arc(double x, double y, double radius, double startAngle, double endAngle, bool anticlockwise = false, double lastx = 0, double lasty = 0);
         /// <summary>Adds a rectangle.</summary>
         void Rect(double x, double y, double width, double height);
         /// <summary>Fills the path.</summary>
@@ -99,18 +62,10 @@ namespace Northwoods.Go
         void Stroke();
         /// <summary>Clips further drawing to the path.</summary>
         void Clip();
-        /// <summary>Fills the path, or clips to it when ClipInsteadOfFill.</summary>
-        void FillContext(Brush areaBackground);
-        /// <summary>Strokes the path unless ClipInsteadOfFill.</summary>
-        void StrokeContext();
         /// <summary>Fills a rectangle.</summary>
         void FillRect(double x, double y, double width, double height);
-        /// <summary>Fills a rectangle.</summary>
-        void FillRect(float x, float y, float width, float height);
         /// <summary>Draws a line of text with its top at y (baseline at baselineY), anchored at x by TextAlign.</summary>
         void FillText(string text, double x, double y, double baselineY, double? maxWidth = null);
-        /// <summary>Draws a line of text with its top at y, anchored at x by TextAlign.</summary>
-        void FillText(string text, float x, float y, float? maxWidth = null);
         /// <summary>Draws part (sx, sy, sw, sh) of an image into a rectangle.</summary>
         void DrawImage(ImageElement pictureElement, double sx, double sy, double? sw, double? sh, double? dx, double? dy, double? dw, double? dh);
         #endregion
@@ -120,8 +75,6 @@ namespace Northwoods.Go
         void DisableDash();
         /// <summary>Strokes are dashed with the segments, starting strokeDashOffset into them.</summary>
         void EnableDash(float[] segments, float strokeDashOffset, float strokeWidth);
-        /// <summary>Sets the dash segments (null for solid).</summary>
-        void SetLineDash(float[] segments, float strokeWidth = 1f);
         #endregion
 
         #region gradients
@@ -142,8 +95,6 @@ namespace Northwoods.Go
         #region transform and state
         /// <summary>The transform that CommitTransform gives the surface.</summary>
         Transform _CachedTransform { get; }
-        /// <summary>Rotates by angle degrees.</summary>
-        void Rotate(double angle);
         /// <summary>Scales.</summary>
         void Scale(double x, double y);
         /// <summary>Translates.</summary>

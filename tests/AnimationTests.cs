@@ -38,7 +38,7 @@ namespace Northwoods.Go.Tests
         }
 
         [Fact]
-        public void J14_PositionAnimationAdvancesAndCompletes()
+        public void PositionAnimationAdvancesAndCompletes()
         {
             var node = MakeNode(0, 0);
             var (form, diagram) = Show(node);

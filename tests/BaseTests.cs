@@ -74,7 +74,6 @@ namespace Northwoods.Go.Tests
             Assert.Contains("ColumnDefinition.MinWidth", ex.Message);
             Assert.Contains(">= 0", ex.Message);
             Assert.Contains("-2.5", ex.Message);
-            Trace.Error("reported, not thrown");
         }
     }
 }

@@ -37,7 +37,7 @@ namespace Northwoods.Go.Tests
         }
 
         [Fact]
-        public void J13_BoundNodeShowsDataAndEditWritesBack()
+        public void BoundNodeShowsDataAndEditWritesBack()
         {
             using var form = new Form { ClientSize = new System.Drawing.Size(320, 220) };
             var control = new DiagramControl { Bounds = new System.Drawing.Rectangle(0, 0, 300, 200) };
@@ -162,12 +162,16 @@ namespace Northwoods.Go.Tests
             try
             {
                 shape.Set("NoSuchProperty", 1);
+                shape.Set("Width", "abc");
             }
             finally
             {
                 System.Diagnostics.Trace.Listeners.Remove(collector);
             }
             Assert.Contains(collector.Lines, l => l.Contains("NoSuchProperty"));
+            // a value that cannot be converted is reported and leaves the property unchanged
+            Assert.Contains(collector.Lines, l => l.Contains("abc"));
+            Assert.Equal(30, shape.Width);
 
             // Set(T) copies what differs from a new object of the type, Apply runs an action
             var template = new Group { Opacity = 0.5 };

@@ -50,7 +50,7 @@ namespace Northwoods.Go.Tests
         }
 
         [Fact]
-        public void J1_DiagramControlShowsNodes()
+        public void DiagramControlShowsNodes()
         {
             using var form = Show(out DiagramControl control);
             var d = control.Diagram;
@@ -64,7 +64,7 @@ namespace Northwoods.Go.Tests
         }
 
         [Fact]
-        public void J2_WideDocumentShowsHorizontalBarAndScrolls()
+        public void WideDocumentShowsHorizontalBarAndScrolls()
         {
             using var form = Show(out DiagramControl control);
             var d = control.Diagram;
@@ -84,7 +84,7 @@ namespace Northwoods.Go.Tests
         }
 
         [Fact]
-        public void J6_OverviewShowsObservedNodeAndViewport()
+        public void OverviewShowsObservedNodeAndViewport()
         {
             using var form = Show(out DiagramControl control, 520);
             var ovc = new OverviewControl { Bounds = new System.Drawing.Rectangle(310, 0, 200, 150) };
@@ -108,7 +108,7 @@ namespace Northwoods.Go.Tests
         }
 
         [Fact]
-        public void J7_GdiPlusControlDrawsIntoItsBitmap()
+        public void GdiPlusControlDrawsIntoItsBitmap()
         {
             using var form = Show(out DiagramControlGdiPlus control);
             var d = control.Diagram;
@@ -126,7 +126,7 @@ namespace Northwoods.Go.Tests
         }
 
         [Fact]
-        public void J15b_MakeImageHasSizeAndNodeColours()
+        public void MakeImageHasSizeAndNodeColours()
         {
             var d = new Diagram();
             d.Add(MakeNode("red", 0, 0));

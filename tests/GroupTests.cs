@@ -22,7 +22,7 @@ namespace Northwoods.Go.Tests
 
         private static bool Inside(Rect o, Rect r) => Rect.Contains(o.X, o.Y, o.Width, o.Height, r.X, r.Y, r.Width, r.Height);
 
-        // J10: a group's placeholder sizes around its members; collapse hides them and expand shows them
+        // a group's placeholder sizes around its members; collapse hides them and expand shows them
         [Fact]
         public void PlaceholderContainsMembersAndCollapseExpandHidesShows()
         {

@@ -32,7 +32,7 @@ namespace Northwoods.Go.Tests
             return inside && onEdge;
         }
 
-        // J9: a link between two nodes ends on their boundaries, drawn by its path, arrowhead and label
+        // a link between two nodes ends on their boundaries, drawn by its path, arrowhead and label
         [Fact]
         public void LinkEndsOnNodeBoundariesWithArrowheadAndLabel()
         {
@@ -68,7 +68,7 @@ namespace Northwoods.Go.Tests
             Assert.Equal("Standard", arrow.ToArrow);
         }
 
-        // J9: a link's port ids pick the elements it connects; FindLinksConnected(pid) finds it by them
+        // a link's port ids pick the elements it connects; FindLinksConnected(pid) finds it by them
         [Fact]
         public void PortIdsChooseTheConnectedElements()
         {
@@ -94,7 +94,7 @@ namespace Northwoods.Go.Tests
             Assert.DoesNotContain(link, a.FindLinksConnected(a.Port.PortId));
         }
 
-        // J9: moving a node reroutes its links to the node's new place
+        // moving a node reroutes its links to the node's new place
         [Fact]
         public void MovingNodeReroutesLink()
         {
@@ -113,7 +113,7 @@ namespace Northwoods.Go.Tests
             Assert.True(link.ActualBounds.Contains(new Point(20, 120)));
         }
 
-        // J9: several links between the same two nodes, either way, form a bundle of separate routes
+        // several links between the same two nodes, either way, form a bundle of separate routes
         [Fact]
         public void BundledLinksGetDifferentRoutes()
         {
@@ -141,7 +141,7 @@ namespace Northwoods.Go.Tests
             Assert.DoesNotContain(l2, a.LinksConnected);
         }
 
-        // J9: links meeting a side spot are spread along that side, evenly or packed
+        // links meeting a side spot are spread along that side, evenly or packed
         [Fact]
         public void SideSpotLinksAreSpread()
         {
@@ -165,7 +165,7 @@ namespace Northwoods.Go.Tests
             Assert.Equal(new[] { 59.0, 60.0, 61.0 }, links.Select(l => Math.Round(l.Points.Last().Y, 6)));
         }
 
-        // J9: orthogonal routes have only horizontal and vertical segments, and they end on the ports
+        // orthogonal routes have only horizontal and vertical segments, and they end on the ports
         [Fact]
         public void OrthogonalRoutesHaveRightAngles()
         {

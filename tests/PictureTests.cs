@@ -43,12 +43,12 @@ namespace Northwoods.Go.Tests
             return SKBitmap.FromImage(img);
         }
 
-        // The job as the example joins it: a Picture in a part in each kind of control; the GDI+
+        // A Picture in a part in each kind of control; the GDI+
         // control draws an SVG file, the SkiaSharp control a PNG file.
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
-        public void J15_ControlShowsPictureFromFile(bool gdi)
+        public void ControlShowsPictureFromFile(bool gdi)
         {
             var src = RedBluePng;
             if (gdi)
@@ -63,8 +63,10 @@ namespace Northwoods.Go.Tests
             form.Controls.Add(control);
             form.Show();
             var d = gdi ? ((DiagramControlGdiPlus)control).Diagram : ((DiagramControl)control).Diagram;
+            // another part at the origin keeps the picture away from the control's top-left corner
+            d.Add(new Part { Location = new Point(0, 0), Width = 10, Height = 10 });
             var part = PicturePart(new Picture(src) { Width = 80, Height = 40 });
-            part.Location = new Point(10, 10);
+            part.Location = new Point(100, 60);
             d.Add(part);
             for (int i = 0; i < 5; i++) Application.DoEvents();
             d.Immediate();
@@ -72,9 +74,9 @@ namespace Northwoods.Go.Tests
             var bmp = gdi ? ((DiagramControlGdiPlus)control).Context.UnderlyingBitmap : new System.Drawing.Bitmap(200, 200);
             if (!gdi) control.DrawToBitmap(bmp, new System.Drawing.Rectangle(0, 0, 200, 200));
             Color At(double x, double y) { var v = d.TransformDocToView(new Point(x, y)); return bmp.GetPixel((int)v.X, (int)v.Y); }
-            Assert.True(At(30, 30) is var r && r.R > 200 && r.G < 60 && r.B < 60);
-            Assert.True(At(70, 30) is var b && b.B > 200 && b.R < 60 && b.G < 60);
-            Assert.Equal(At(150, 150).ToArgb(), At(30, 70).ToArgb());  // background below the picture
+            Assert.True(At(120, 80) is var r && r.R > 200 && r.G < 60 && r.B < 60);
+            Assert.True(At(160, 80) is var b && b.B > 200 && b.R < 60 && b.G < 60);
+            Assert.Equal(At(150, 150).ToArgb(), At(120, 120).ToArgb());  // background below the picture
         }
 
         [Theory]

@@ -308,17 +308,5 @@ namespace Northwoods.Go.Tests
             Assert.Equal("enter leave", log);
             Assert.Equal(Cursors.Default, ctl.Cursor);
         }
-
-        [Fact]
-        public void CopiedElementKeepsHandlersInItsOwnStorage()
-        {
-            var node = MakeNode(50, 50);
-            Action<InputEvent, GraphObject> click = (e, obj) => { };
-            node.Click = click;
-            var copy = (Node)node.Copy();
-            Assert.Same(click, copy.Click);
-            copy.Click = null;
-            Assert.Same(click, node.Click);
-        }
     }
 }

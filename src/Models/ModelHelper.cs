@@ -119,8 +119,8 @@ namespace Northwoods.Go.Models
             var converter = TypeDescriptor.GetConverter(target);
             if (converter != null && converter.CanConvertFrom(vtype))
             {
-                result = converter.ConvertFrom(null, CultureInfo.InvariantCulture, value);
-                return true;
+                try { result = converter.ConvertFrom(null, CultureInfo.InvariantCulture, value); return true; }
+                catch (Exception) { return false; }
             }
             if (value is IConvertible && typeof(IConvertible).IsAssignableFrom(target))
             {

@@ -67,7 +67,7 @@ public sealed class PanelLayoutSpot : PanelLayout {
 
             margin = obj.Margin;
             double mleft = margin.Left;
-            double mright = margin.Top;
+            double mtop = margin.Top;
             rx = margin.Right + margin.Left;
             ry = margin.Top + margin.Bottom;
 
@@ -81,7 +81,7 @@ public sealed class PanelLayoutSpot : PanelLayout {
                 rx = 0;
                 ry = 0;
                 mleft = 0;
-                mright = 0;
+                mtop = 0;
                 break;
             case Stretch.Horizontal:
                 w2 = mw;
@@ -91,7 +91,7 @@ public sealed class PanelLayoutSpot : PanelLayout {
             case Stretch.Vertical:
                 h2 = mh;
                 ry = 0;
-                mright = 0;
+                mtop = 0;
                 break;
             }
 
@@ -117,7 +117,7 @@ public sealed class PanelLayoutSpot : PanelLayout {
             }
 
             double ox = mainRect.X - mleft;
-            double oy = mainRect.Y - mright;
+            double oy = mainRect.Y - mtop;
             if (aeobj != null) {
                 // Arranging at the origin first means the focus element's ActualBounds can be read
                 // during measuring.

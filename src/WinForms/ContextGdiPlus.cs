@@ -361,12 +361,9 @@ namespace Northwoods.Go.WinForms {
       var img = ImageConversions.GetPlatformImage(p);
       if (img == null) return;
       var src = new RectangleF((float)sx, (float)sy, (float)sw.Value, (float)sh.Value);
-      var topLeft = new PointF((float)dx.Value, (float)dy.Value);
-      // The three points are top-left, top-right and bottom-left, the form DrawImage takes for a
-      // destination parallelogram.
-      var right = new PointF((float)(dx + dw).Value, (float)dy.Value);
-      var bottomLeft = new PointF((float)dx.Value, (float)(dy + dh).Value);
-      var dest = new[] { topLeft, right, bottomLeft };
+      // A destination rectangle, not three points: Mono's libgdiplus ignores Graphics.Transform for the
+      // three-point form.
+      var dest = new RectangleF((float)dx.Value, (float)dy.Value, (float)dw.Value, (float)dh.Value);
       if (_GlobalAlpha == 1.0) {
         Graphics.DrawImage(img, dest, src, GraphicsUnit.Pixel);
       }
@@ -376,7 +373,7 @@ namespace Northwoods.Go.WinForms {
         var cm = new ColorMatrix() { Matrix33 = (float)_GlobalAlpha };
         using (var attr = new ImageAttributes()) {
           attr.SetColorMatrix(cm);
-          Graphics.DrawImage(img, dest, src, GraphicsUnit.Pixel, attr);
+          Graphics.DrawImage(img, Rectangle.Round(dest), src.X, src.Y, src.Width, src.Height, GraphicsUnit.Pixel, attr);
         }
       }
     }

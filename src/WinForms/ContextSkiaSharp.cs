@@ -6,7 +6,7 @@ namespace Northwoods.Go.WinForms
 {
     /// <summary>
     /// SkiaSharp drawing context: each frame, between BeginDraw and EndDraw, is recorded into an SKPicture
-    /// (<see cref="_Picture"/>) that the control replays over <see cref="_BackColor"/>. Rotate, Scale, Translate
+    /// (<see cref="_Picture"/>) that the control replays over <see cref="_BackColor"/>. Scale, Translate
     /// and Transform only change the cached matrix, which reaches the canvas when CommitTransform runs.
     /// </summary>
     internal partial class ContextSkiaSharp : ContextSkiaSharpBase, IDrawingContext
@@ -24,11 +24,8 @@ namespace Northwoods.Go.WinForms
         private string _FillStyle;
         private string _StrokeStyle;
         private Font _Font = new Font();
-        private CompositeOperation _CompositeOperation;
         private float[] _CurrentLineDash;
         private float _LineDashOffset;
-        private bool _HasShadowsOn;
-        private double _DocumentScale = 1;
         // the gradients by UID: their geometry, and the shader once the colour stops are known
         private readonly List<(bool radial, SKPoint p0, float r0, SKPoint p1, float r1)> _GradientDefs = new List<(bool, SKPoint, float, SKPoint, float)>();
         private readonly List<SKShader> _Shaders = new List<SKShader>();
@@ -133,96 +130,19 @@ namespace Northwoods.Go.WinForms
         }
 
         public TextAlign TextAlign { get; set; }
-        public TextBaseline TextBaseline { get; set; }
 
         public double LineWidth
         {
             get => _StrokePaint.StrokeWidth;
             set => _StrokePaint.StrokeWidth = (float)value;
         }
-
-        public LineCap LineCap
-        {
-            get => _StrokePaint.StrokeCap == SKStrokeCap.Round ? LineCap.Round : _StrokePaint.StrokeCap == SKStrokeCap.Square ? LineCap.Square : LineCap.Butt;
-            set => _StrokePaint.StrokeCap = value == LineCap.Round ? SKStrokeCap.Round : value == LineCap.Square ? SKStrokeCap.Square : SKStrokeCap.Butt;
-        }
-
-        public LineJoin LineJoin
-        {
-            get => _StrokePaint.StrokeJoin == SKStrokeJoin.Round ? LineJoin.Round : _StrokePaint.StrokeJoin == SKStrokeJoin.Bevel ? LineJoin.Bevel : LineJoin.Miter;
-            set => _StrokePaint.StrokeJoin = value == LineJoin.Round ? SKStrokeJoin.Round : value == LineJoin.Bevel ? SKStrokeJoin.Bevel : SKStrokeJoin.Miter;
-        }
-
-        public double MiterLimit
-        {
-            get => _StrokePaint.StrokeMiter;
-            set => _StrokePaint.StrokeMiter = (float)value;
-        }
-
         public double GlobalAlpha { get; set; } = 1;
-
-        public CompositeOperation GlobalCompositeOperation
-        {
-            get => _CompositeOperation;
-            set
-            {
-                _CompositeOperation = value;
-                var mode = value == CompositeOperation.Copy ? SKBlendMode.Src : SKBlendMode.SrcOver;
-                _FillPaint.BlendMode = mode;
-                _StrokePaint.BlendMode = mode;
-            }
-        }
-
-        public bool ImageSmoothingEnabled { get; set; } = true;
-
-        public bool ClipInsteadOfFill { get; set; }
-
         // the paint as it is drawn now: its colour (white under a shader) times the global alpha
         private SKPaint _Ready(SKPaint paint, SKColor color)
         {
             var c = paint.Shader != null ? SKColors.White : color;
             paint.Color = c.WithAlpha((byte)Math.Round(c.Alpha * Math.Max(0, Math.Min(1, GlobalAlpha))));
             return paint;
-        }
-        #endregion
-
-        #region shadows
-        public float ShadowBlur { get; set; }
-        public string ShadowColor { get; set; }
-        public float ShadowOffsetX { get; set; }
-        public float ShadowOffsetY { get; set; }
-
-        public void ShadowsOff() => _HasShadowsOn = false;
-
-        public void ShadowsOn(double documentScale)
-        {
-            _HasShadowsOn = true;
-            _DocumentScale = documentScale;
-        }
-
-        public void ShadowsOn() => _HasShadowsOn = true;
-
-        public void ShadowsSet(float offsetX, float offsetY, float shadowBlur)
-        {
-            ShadowOffsetX = offsetX; ShadowOffsetY = offsetY; ShadowBlur = shadowBlur;
-        }
-
-        private void _MaybeShadow(SKPaint paint)
-        {
-            if (!_HasShadowsOn || ShadowColor == null) return;
-            // offsets are in view units, and the canvas is already scaled by the document scale
-            float dx = (float)(ShadowOffsetX / _DocumentScale);
-            float dy = (float)(ShadowOffsetY / _DocumentScale);
-            using (var sp = paint.Clone())
-            {
-                sp.Shader = null;
-                _Ready(sp, PlatformConverters.StringToColor(ShadowColor));
-                if (ShadowBlur > 0) sp.MaskFilter = SKMaskFilter.CreateBlur(SKBlurStyle.Normal, (float)(ShadowBlur / 2 / _DocumentScale));
-                _Canvas.Save();
-                _Canvas.Translate(dx, dy);
-                _Canvas.DrawPath(_Path, sp);
-                _Canvas.Restore();
-            }
         }
         #endregion
 
@@ -242,53 +162,22 @@ namespace Northwoods.Go.WinForms
         public void BezierCurveTo(double cp1X, double cp1Y, double cp2X, double cp2Y, double x, double y)
             => _Path.CubicTo((float)cp1X, (float)cp1Y, (float)cp2X, (float)cp2Y, (float)x, (float)y);
 
-        public void QuadraticCurveTo(double cpx, double cpy, double x, double y)
-            => _Path.QuadTo((float)cpx, (float)cpy, (float)x, (float)y);
-
-        public void Arc(double x, double y, double radius, double startAngle, double endAngle, bool anticlockwise = false, double lastx = 0, double lasty = 0)
-        {
-            if (radius == 0) return;
-            // the angles come in radians; the sweep is taken as given, like the GDI+ context
-            double start = startAngle * 180 / Math.PI;
-            double sweep = endAngle * 180 / Math.PI - start;
-            var oval = new SKRect((float)(x - radius), (float)(y - radius), (float)(x + radius), (float)(y + radius));
-            _Path.ArcTo(oval, (float)start, (float)sweep, _Path.PointCount == 0);
-        }
-
         public void Rect(double x, double y, double width, double height)
             => _Path.AddRect(new SKRect((float)x, (float)y, (float)(x + width), (float)(y + height)));
 
         public void Fill()
         {
-            _MaybeShadow(_FillPaint);
             _Canvas.DrawPath(_Path, _Ready(_FillPaint, _FillColor));
         }
 
         public void Stroke()
         {
-            _MaybeShadow(_StrokePaint);
             _Canvas.DrawPath(_Path, _Ready(_StrokePaint, _StrokeColor));
         }
 
         public void Clip() => _Canvas.ClipPath(_Path, SKClipOperation.Intersect, true);
-
-        public void FillContext(Brush areaBackground)
-        {
-            if (ClipInsteadOfFill) Clip(); else Fill();
-        }
-
-        public void StrokeContext()
-        {
-            // in clip mode only the clip region is being built
-            if (ClipInsteadOfFill) return;
-            Stroke();
-        }
-
         public void FillRect(double x, double y, double width, double height)
             => _Canvas.DrawRect(new SKRect((float)x, (float)y, (float)(x + width), (float)(y + height)), _Ready(_FillPaint, _FillColor));
-
-        public void FillRect(float x, float y, float width, float height) => FillRect((double)x, y, width, height);
-
         public void FillText(string text, double x, double y, double baselineY, double? maxWidth = null)
         {
             var font = _Font.SkFont;
@@ -308,10 +197,6 @@ namespace Northwoods.Go.WinForms
             _Canvas.DrawText(text, (float)x, (float)baselineY, font, _Ready(_FillPaint, _FillColor));
             if (clips) _Canvas.Restore();
         }
-
-        public void FillText(string text, float x, float y, float? maxWidth = null)
-            => FillText(text, x, y, y + MeasureAscent(_Font), maxWidth);
-
         public void DrawImage(ImageElement pictureElement, double sx, double sy, double? sw, double? sh, double? dx, double? dy, double? dw, double? dh)
         {
             // a bitmap image, or else the picture of an SVG document
@@ -323,7 +208,7 @@ namespace Northwoods.Go.WinForms
             double x = dx ?? 0, y = dy ?? 0;
             var dest = new SKRect((float)x, (float)y, (float)(x + (dw ?? src.Width)), (float)(y + (dh ?? src.Height)));
             if (src.Width <= 0 || src.Height <= 0) return;
-            using (var p = new SKPaint { FilterQuality = ImageSmoothingEnabled ? SKFilterQuality.High : SKFilterQuality.None })
+            using (var p = new SKPaint { FilterQuality = SKFilterQuality.High })
             {
                 _Ready(p, SKColors.White);
                 if (img != null)
@@ -361,7 +246,7 @@ namespace Northwoods.Go.WinForms
             }
         }
 
-        public void SetLineDash(float[] segments, float strokeWidth = 1f)
+        private void SetLineDash(float[] segments, float strokeWidth = 1f)
         {
             _StrokePaint.PathEffect?.Dispose();
             // Skia wants an even number of intervals; an odd pattern is repeated, as a canvas does
@@ -421,8 +306,6 @@ namespace Northwoods.Go.WinForms
         #endregion
 
         #region transform and state
-        public void Rotate(double angle) => _CachedTransform.Rotate(angle);
-
         public void Scale(double x, double y) => _CachedTransform.Scale(x, y);
 
         public void Translate(double x, double y) => _CachedTransform.Translate(x, y);
