@@ -94,7 +94,6 @@ namespace Northwoods.Go
             foreach (var pic in pics)
             {
                 pic.InvalidateMeasure(true);
-                pic.InvalidateDraw();
             }
         }
         #endregion

@@ -78,8 +78,6 @@ namespace Northwoods.Go
         #endregion
 
         #region gradients
-        /// <summary>The gradients made so far, by brush and size.</summary>
-        Dictionary<(Brush b, double w, double h), GradientRef> ConstructedGradients { get; }
         /// <summary>Makes (or finds) a linear gradient from (x0, y0) to (x1, y1) for a brush on a w by h area.</summary>
         GradientRef CreateLinearGradient(Brush b, double w, double h, double x0, double y0, double x1, double y1);
         /// <summary>Makes (or finds) a radial gradient for a brush on a w by h area.</summary>

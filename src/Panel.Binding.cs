@@ -57,8 +57,7 @@ namespace Northwoods.Go
         /// </summary>
         internal void RaiseChangedEvent(ChangeType change, string propertyname, object obj, object oldval, object newval, object oldparam = null, object newparam = null)
         {
-            Part part = this as Part ?? Part;
-            if (part != null) part.RaisePartChangedEvent(change, propertyname, obj, oldval, newval, oldparam, newparam);
+            Part?.RaisePartChangedEvent(change, propertyname, obj, oldval, newval, oldparam, newparam);
         }
 
         /// <summary>
@@ -88,9 +87,8 @@ namespace Northwoods.Go
         {
             UpdateTargets(obj, obj._Binds, data, sourceprop, except);
             if (obj is not Panel panel) return;
-            if (panel.RowDefs != null) foreach (var rd in panel.RowDefs.Values) UpdateTargets(rd, rd._Binds, data, sourceprop, except);
-            if (panel.ColDefs != null) foreach (var cd in panel.ColDefs.Values) UpdateTargets(cd, cd._Binds, data, sourceprop, except);
-            if (panel._Elements == null) return;
+            foreach (var rd in panel.RowDefs.Values) UpdateTargets(rd, rd._Binds, data, sourceprop, except);
+            foreach (var cd in panel.ColDefs.Values) UpdateTargets(cd, cd._Binds, data, sourceprop, except);
             foreach (var elt in panel._Elements.ToArray())
             {
                 // a nested panel with its own data is the binding panel of its own tree
@@ -116,7 +114,7 @@ namespace Northwoods.Go
         private protected override void ApplyProtected(GraphObject target)
         {
             base.ApplyProtected(target);
-            if (target is Panel panel && _Elements != null)
+            if (target is Panel panel)
             {
                 foreach (var elt in _Elements) panel.Add(elt.Copy());
             }

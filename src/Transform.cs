@@ -35,14 +35,17 @@ namespace Northwoods.Go
         public void Reset() { Set(1, 0, 0, 1, 0, 0); }
 
         /// <summary>Multiplies t onto the right of this transform, so t applies first.</summary>
-        public void Multiply(Transform t)
+        public void Multiply(Transform t) => Multiply(t.M11, t.M12, t.M21, t.M22, t.Dx, t.Dy);
+
+        // multiplies the matrix (m11, m12, m21, m22, dx, dy) onto the right of this transform
+        internal void Multiply(double m11, double m12, double m21, double m22, double dx, double dy)
         {
-            Set(M11 * t.M11 + M21 * t.M12,
-                M12 * t.M11 + M22 * t.M12,
-                M11 * t.M21 + M21 * t.M22,
-                M12 * t.M21 + M22 * t.M22,
-                M11 * t.Dx + M21 * t.Dy + Dx,
-                M12 * t.Dx + M22 * t.Dy + Dy);
+            Set(M11 * m11 + M21 * m12,
+                M12 * m11 + M22 * m12,
+                M11 * m21 + M21 * m22,
+                M12 * m21 + M22 * m22,
+                M11 * dx + M21 * dy + Dx,
+                M12 * dx + M22 * dy + Dy);
         }
 
         /// <summary>Turns this transform into its inverse (left unchanged if it cannot be inverted).</summary>

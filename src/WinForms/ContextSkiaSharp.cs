@@ -40,7 +40,7 @@ namespace Northwoods.Go.WinForms
         #region surface
         public int Width { get; private set; }
         public int Height { get; private set; }
-        public Dictionary<(Brush b, double w, double h), GradientRef> ConstructedGradients { get; } = new Dictionary<(Brush b, double w, double h), GradientRef>();
+        private Dictionary<(Brush b, double w, double h), GradientRef> ConstructedGradients { get; } = new Dictionary<(Brush b, double w, double h), GradientRef>();
         public Transform _CachedTransform { get; } = new Transform();
 
         public bool Resize(double pixelWidth, double pixelHeight, double width, double height)
@@ -94,9 +94,6 @@ namespace Northwoods.Go.WinForms
             _FillPaint.Shader = null;
             _StrokePaint.Shader = null;
             _StrokePaint.StrokeWidth = 1;
-            _StrokePaint.StrokeCap = SKStrokeCap.Butt;
-            _StrokePaint.StrokeJoin = SKStrokeJoin.Miter;
-            _StrokePaint.StrokeMiter = 10;
         }
         #endregion
 
@@ -242,11 +239,11 @@ namespace Northwoods.Go.WinForms
             if (segments != null && (_CurrentLineDash == null || !_CurrentLineDash.SequenceEqual(segments) || strokeDashOffset != _LineDashOffset))
             {
                 _LineDashOffset = strokeDashOffset;
-                SetLineDash(segments, strokeWidth);
+                SetLineDash(segments);
             }
         }
 
-        private void SetLineDash(float[] segments, float strokeWidth = 1f)
+        private void SetLineDash(float[] segments)
         {
             _StrokePaint.PathEffect?.Dispose();
             // Skia wants an even number of intervals; an odd pattern is repeated, as a canvas does
@@ -315,9 +312,7 @@ namespace Northwoods.Go.WinForms
         public void Transform(double m11, double m12, double m21, double m22, double dx, double dy)
         {
             if (m11 == 1 && m12 == 0 && m21 == 0 && m22 == 1 && dx == 0 && dy == 0) return;
-            var t = new Transform();
-            t.Set(m11, m12, m21, m22, dx, dy);
-            _CachedTransform.Multiply(t);
+            _CachedTransform.Multiply(m11, m12, m21, m22, dx, dy);
         }
 
         public void CommitTransform()

@@ -5,21 +5,15 @@ namespace Northwoods.Go.WinForms.Properties
     /// </summary>
     internal static class Resources
     {
-        private static byte[] _CopyCursor;
-
         /// <summary>The bytes of the "copy" cursor file.</summary>
         internal static byte[] CopyCursor
         {
             get
             {
-                if (_CopyCursor == null)
-                {
-                    using var s = typeof(Resources).Assembly.GetManifestResourceStream("Northwoods.Go.WinForms.CopyCursor.cur");
-                    using var ms = new MemoryStream();
-                    s.CopyTo(ms);
-                    _CopyCursor = ms.ToArray();
-                }
-                return _CopyCursor;
+                using var s = typeof(Resources).Assembly.GetManifestResourceStream("Northwoods.Go.WinForms.CopyCursor.cur");
+                using var ms = new MemoryStream();
+                s.CopyTo(ms);
+                return ms.ToArray();
             }
         }
     }
