@@ -39,6 +39,8 @@ namespace Northwoods.Go
 
         private bool _IsTicking = false;
         internal bool _IsAnimating = false;
+        // Numbers the frame loops; a step of an earlier loop that is still queued ends at once.
+        private int _FrameLoop = 0;
         internal bool _PendingAnimation = false;
         internal bool _InitialAnimationOngoing = false;
 
@@ -229,9 +231,11 @@ namespace Northwoods.Go
             {
                 _IsAnimating = true;
                 animations.Add(animation);
+                var loop = ++_FrameLoop;
 
                 void Step()
                 {
+                    if (loop != AM._FrameLoop) return;
                     if (AM._ToAddSoon.Count > 0)
                     {
                         // Queued animations join the active set at the start of a tick, never

@@ -259,7 +259,9 @@ namespace Northwoods.Go
         diag._PicturesMap.TryGetValue(src, out pics);
         if (pics != null)
         {
-          foreach (Picture pic in pics)
+          // A copy is iterated because a success callback may change the Picture, for example its
+          // Source, which would modify the diagram's list during enumeration.
+          foreach (Picture pic in new List<Picture>(pics))
           {
             diag._PicturesToInvalidate.Add(pic);
             diag.RequestUpdate();

@@ -55,6 +55,16 @@ namespace Northwoods.Go.Tests
                 Assert.False(anim.IsAnimating);
                 Assert.Equal(new Point(100, 50), node.Position);
                 Assert.Equal(1, finished);
+
+                // an animation started before the next frame is ticked once a frame, not also by
+                // the ended loop's queued step
+                var ticks = 0;
+                AnimationManager.DefineAnimationEffect("CountTicks", (obj, start, end, easing, t, duration, a) => ticks++);
+                var next = new Animation { Duration = 200 };
+                next.Add(node, "CountTicks", 0.0, 1.0);
+                next.Start();
+                PumpUntil(() => ticks > 0);
+                Assert.Equal(1, ticks);
             }
         }
 

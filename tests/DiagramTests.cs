@@ -123,6 +123,35 @@ namespace Northwoods.Go.Tests
             Assert.True(IsRed(PixelAt(bmp, d, new Point(40, 35))));
             Assert.True(IsBlue(PixelAt(bmp, d, new Point(140, 95))));
             Assert.Equal(PixelAt(bmp, d, new Point(220, 60)).ToArgb(), PixelAt(bmp, d, new Point(220, 35)).ToArgb());
+
+            // a double click reaches MouseDoubleClick subscribers
+            var mouseDoubleClicks = 0;
+            control.MouseDoubleClick += (s, e) => mouseDoubleClicks++;
+            typeof(Control).GetMethod("OnMouseDoubleClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(control, new object[] { new MouseEventArgs(MouseButtons.Left, 2, 250, 150, 0) });
+            Assert.Equal(1, mouseDoubleClicks);
+
+            // the bitmap is in pixels: it is made again only when the pixel size changes, and the old one is released
+            var ctx = control.Context;
+            Assert.False(ctx.Resize(ctx.Width, ctx.Height, ctx.Width / 2.0, ctx.Height / 2.0));
+            Assert.True(ctx.Resize(ctx.Width + 10, ctx.Height, ctx.Width / 2.0, ctx.Height / 2.0));
+            Assert.Throws<System.ArgumentException>(() => bmp.Width);
+
+            // a dash enabled again after the stroke changed still dashes the new pen
+            var gc = new ContextGdiPlus(Color.White);
+            gc.Resize(40, 10, 40, 10);
+            gc.CommitTransform();
+            gc.ClearRect(0, 0, 40, 10);
+            gc.EnableDash(new float[] { 10, 10 }, 0, 4);
+            gc.StrokeStyle = "lime";
+            gc.LineWidth = 4;
+            gc.EnableDash(new float[] { 10, 10 }, 0, 4);
+            gc.BeginPath();
+            gc.MoveTo(0, 5);
+            gc.LineTo(40, 5);
+            gc.Stroke();
+            Assert.Equal(Color.White.ToArgb(), gc.UnderlyingBitmap.GetPixel(15, 5).ToArgb());
+            Assert.True(gc.UnderlyingBitmap.GetPixel(5, 5).G > 200);
         }
 
         [Fact]

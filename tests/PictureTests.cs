@@ -142,6 +142,10 @@ namespace Northwoods.Go.Tests
             }, null);
             var loaded = new ManualResetEventSlim();
             var d = new Diagram();
+            // a success callback that changes its own Picture's Source leaves the others notified
+            var other = new Picture { SuccessFunction = (p, e) => p.Source = RedBluePng };
+            d.Add(PicturePart(other));
+            other.Source = "http://127.0.0.1:" + port + "/img.png";
             var pic = new Picture { SuccessFunction = (p, e) => loaded.Set() };
             d.Add(PicturePart(pic));
             pic.Source = "http://127.0.0.1:" + port + "/img.png";

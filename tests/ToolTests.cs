@@ -186,11 +186,14 @@ namespace Northwoods.Go.Tests
             var d = ctl.Diagram;
             var edited = 0;
             d.AddDiagramListener(DiagramEventName.TextEdited, e => edited++);
+            var mouseDoubleClicks = 0;
+            ctl.MouseDoubleClick += (s, e) => mouseDoubleClicks++;
             var p = View(d, text.GetDocumentPoint(Spot.Center));
             ctl.Down(p);
             ctl.Up(p);
             ctl.Down(p, 2);
             ctl.DoubleClick(p);
+            Assert.Equal(1, mouseDoubleClicks);
             var tool = d.ToolManager.TextEditingTool;
             Assert.Same(tool, d.CurrentTool);
             Assert.Same(text, tool.TextBlock);

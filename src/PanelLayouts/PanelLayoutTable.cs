@@ -98,10 +98,11 @@ namespace Northwoods.Go.PanelLayouts
             for (var i = 0; i < cc; i++)
             {
                 var ch = realchildren[i];
-                if (ch.Visible)
+                if (ch.Visible || ch == panel.GetLocationElement())
                 {
-                    // Visible children are marked invalid so the Measure calls below recompute
-                    // them instead of reusing earlier bounds.
+                    // Visible children, and the location element even when invisible, are marked
+                    // invalid so the Measure calls below recompute them instead of reusing earlier
+                    // bounds.
                     ch.InvalidMeasure = true;
                     ch.InvalidArrange = true;
 
@@ -667,14 +668,15 @@ namespace Northwoods.Go.PanelLayouts
 
                         if (fstretch == Stretch.Fill || fstretch == Stretch.Vertical)
                         {
-                            double rowversion = double.NaN;
+                            double rowversion = 0;
                             try {
                                 rowversion = rowVersions[ch.Row + k];
                             } catch {
                             }
                             // A saved row height of 0 falls back to that row's MaxHeight, which is
-                            // often infinite. The try/catch leaves NaN when the index is past the
-                            // saved array, and Math.Min and Math.Max then carry the NaN into vsum.
+                            // often infinite. The try/catch leaves 0 when the index is past the saved
+                            // array, so a defined row beyond the last one holding a child counts as
+                            // an empty row.
                             vsum = System.Math.Max(nextRow.MinHeight, rowversion == 0 ? nextRow.MaxHeight : System.Math.Min(rowversion, nextRow.MaxHeight));
                         }
                         else
@@ -700,7 +702,7 @@ namespace Northwoods.Go.PanelLayouts
 
                         if (fstretch == Stretch.Fill || fstretch == Stretch.Horizontal)
                         {
-                            var colversion = double.NaN;
+                            var colversion = 0d;
                             try {
                                 colversion = colVersions[ch.Column + k];
                             } catch {
@@ -1381,7 +1383,9 @@ namespace Northwoods.Go.PanelLayouts
                             defx += defw * fx - addx * fx + offsetx + margin.Left;
                             defy += defh * fy - addy * fy + offsety + margin.Top;
 
-                            if (child.Visible) // no need to waste time on non visible items
+                            // no need to waste time on non visible items, except the location
+                            // element, from which the part's location is read
+                            if (child.Visible || child == panel.GetLocationElement())
                             {
                                 // A child that fits inside its cell bounds is arranged without a
                                 // clip rect. Otherwise the cell rect is passed so whatever sticks

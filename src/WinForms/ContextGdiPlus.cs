@@ -54,6 +54,9 @@ namespace Northwoods.Go.WinForms {
     void NewBitmap(int width, int height) {
       // A zero dimension would make Bitmap throw, so the old bitmap and Graphics are kept.
       if (width == 0 || height == 0) return;
+      // The replaced bitmap and its Graphics are released, not left to the finalizer.
+      Graphics?.Dispose();
+      UnderlyingBitmap?.Dispose();
       var PixelFudge = 0;
       UnderlyingBitmap = new Bitmap(width + PixelFudge, height + PixelFudge);
       var g = global::System.Drawing.Graphics.FromImage(UnderlyingBitmap);
@@ -92,8 +95,8 @@ namespace Northwoods.Go.WinForms {
         if (_StrokeStyle != value) {
           _StrokeStyle = value;
           if (_CurrentPen != null) _CurrentPen.Dispose();
-          // Replacing the pen drops its width, caps, join and miter limit, so the cached values
-          // are reset to match the fresh pen.
+          // Replacing the pen drops its width, caps, join, miter limit and dash, so the cached
+          // values are reset to match the fresh pen.
           _CurrentPen = new Pen(ApplyGlobalAlpha(value.StringToSDColor()));
           ResetCurrentPen();
         }
@@ -266,7 +269,7 @@ namespace Northwoods.Go.WinForms {
     public void FillText(string text, double x, double y, double baselineY, double? maxWidth = null) => FillText(text, (float)x, (float)y, (float?)maxWidth);
 
     public void FillText(string text, float x, float y, float? maxWidth = null) {
-      var sf = new StringFormat();
+      using var sf = new StringFormat();
       switch (TextAlign) {
         case TextAlign.Right:
         case TextAlign.End:
@@ -414,6 +417,8 @@ namespace Northwoods.Go.WinForms {
       _LineCap = LineCap.Butt;
       _LineJoin = LineJoin.Miter;
       _MiterLimit = 10;
+      _CurrentLineDash = null;
+      _LineDashOffset = 0;
     }
 
     public void Restore() {
@@ -429,9 +434,9 @@ namespace Northwoods.Go.WinForms {
     }
 
     public bool Resize(double pixelWidth, double pixelHeight, double width, double height) {
-      // Width and Height are compared against the logical size but set from the pixel size, so the
-      // bitmap is in device pixels.
-      if (Width != (int)width || Height != (int)height) {
+      // Width and Height hold the pixel size, so the bitmap is in device pixels and is made again
+      // only when that size changes.
+      if (Width != (int)pixelWidth || Height != (int)pixelHeight) {
         Width = (int)pixelWidth;
         Height = (int)pixelHeight;
         NewBitmap(Width, Height);

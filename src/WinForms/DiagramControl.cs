@@ -496,7 +496,7 @@ namespace Northwoods.Go.WinForms
             // Set the flag so the MouseUp that follows this double click is ignored.
             _DoubleClickOngoing = true;
             MaybeHandled(evt, e);
-            base.OnDoubleClick(e);
+            base.OnMouseDoubleClick(e);
         }
 
         /// <summary>

@@ -556,7 +556,7 @@ namespace Northwoods.Go.WinForms
       Diagram.StopAutoScroll();
       _DoubleClickOngoing = true;
       MaybeHandled(nevent, e);
-      base.OnDoubleClick(e);
+      base.OnMouseDoubleClick(e);
     }
 
     [Undocumented]

@@ -70,7 +70,7 @@ internal class ImageManager : IImageManager
         {
           if (stm != null)
           {
-            img = System.Drawing.Image.FromStream(stm).AsSKImage();
+            using (var image = System.Drawing.Image.FromStream(stm)) img = image.AsSKImage();
           }
         }
       }
@@ -85,7 +85,7 @@ internal class ImageManager : IImageManager
       // then test if string names an existent file:
       try
       {
-        img = System.Drawing.Image.FromFile(uri).AsSKImage();
+        using (var image = System.Drawing.Image.FromFile(uri)) img = image.AsSKImage();
       }
       catch (Exception)
       {
@@ -106,7 +106,7 @@ internal class ImageManager : IImageManager
             {
               if (stm != null)
               {
-                img = System.Drawing.Image.FromStream(stm).AsSKImage();
+                using (var image = System.Drawing.Image.FromStream(stm)) img = image.AsSKImage();
               }
             }
           }

@@ -44,7 +44,10 @@ internal sealed class TextEditorControl : TextBox, IHostInfo, IShowHidable
     var s = _GetTextScale();
     // The font size is multiplied by the combined diagram and block scale so the editor matches
     // the drawn text.
+    // The font made for the previous edit is released; a default or inherited font is not.
+    var oldFont = Font;
     Font = new System.Drawing.Font(f.FontFamily, f.Size * s, f.Style, f.Unit);
+    if (oldFont != DefaultFont && oldFont != Parent?.Font) oldFont.Dispose();
     switch (tb.TextAlign)
     {
       case Northwoods.Go.TextAlign.Center: TextAlign = System.Windows.Forms.HorizontalAlignment.Center; break;
@@ -113,6 +116,7 @@ internal sealed class TextEditorControl : TextBox, IHostInfo, IShowHidable
     // 20.
     Width = g.Width + 20;
     Height = Math.Max(g.Height + 6, 20);
+    base.OnTextChanged(e);
   }
 
   /// <exclude />
