@@ -94,11 +94,13 @@ namespace Northwoods.Go.PanelLayouts
             // save temp info here
             var storeRowCol = new System.Collections.Generic.List<GraphObject>[maxr + 1, maxc + 1];
 
+            var locelt = panel.GetLocationElement();
+
             // need to sort RowColSpans
             for (var i = 0; i < cc; i++)
             {
                 var ch = realchildren[i];
-                if (ch.Visible || ch == panel.GetLocationElement())
+                if (ch.Visible || ch == locelt)
                 {
                     // Visible children, and the location element even when invisible, are marked
                     // invalid so the Measure calls below recompute them instead of reusing earlier
@@ -145,8 +147,6 @@ namespace Northwoods.Go.PanelLayouts
             var vsum = 0d;
 
             Stretch fstretch = Stretch.Default;
-
-            var locelt = panel.GetLocationElement();
 
             for (var i = 0; i < nrows; i++)
             {
