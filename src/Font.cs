@@ -281,7 +281,7 @@ namespace Northwoods.Go
     /// family containing ';' would not survive the round trip.
     /// </summary>
     public static string Stringify(Font val) { return val.Family + ";" + val.Size.ToString(System.Globalization.CultureInfo.InvariantCulture) + ";" + val.Unit.ToString() + ";" + val.Style.ToString() + ";" + val.Weight.ToString(); }
-    public static object Stringify(object pt) { return Font.Stringify((Font)pt); }
+    public static object Stringify(object val) { return Font.Stringify((Font)val); }
     public override string ToString() { return "Font(" + Font.Stringify(this) + ")"; }
   }
 
