@@ -15,7 +15,6 @@ global using TextBox = System.Windows.Forms.TextBox;
 global using Control = System.Windows.Forms.Control;
 global using ScrollEventArgs = System.Windows.Forms.ScrollEventArgs;
 global using ToolboxBitmapAttribute = System.Drawing.ToolboxBitmapAttribute;
-global using SizingMode = Northwoods.Go.Sizing;
 global using System.Reflection;
 global using System.Resources;
 global using Northwoods.Go.Layouts;

@@ -901,7 +901,7 @@ namespace Northwoods.Go.PanelLayouts
                     totalFixedWidth += currentCol.Width;
                     totalFixedWidth += currentCol.ComputeEffectiveSpacing();
                 }
-                else if (currentCol.GetEffectiveSizing() == SizingMode.Fixed)
+                else if (currentCol.GetEffectiveSizing() == Sizing.Fixed)
                 {
                     totalFixedWidth += currentCol.ActualWidth;
                     totalFixedWidth += currentCol.ComputeEffectiveSpacing();
@@ -940,7 +940,7 @@ namespace Northwoods.Go.PanelLayouts
             {
                 var currentCol = kvp.Value;
 
-                if (!IsFinite(currentCol.Width) && currentCol.GetEffectiveSizing() != SizingMode.Fixed)
+                if (!IsFinite(currentCol.Width) && currentCol.GetEffectiveSizing() != Sizing.Fixed)
                 {
                     currentCol.ActualWidth = currentCol.ActualWidth * wide;
                 }
@@ -966,7 +966,7 @@ namespace Northwoods.Go.PanelLayouts
                     totalFixedHeight += currentRow.Height;
                     totalFixedHeight += currentRow.ComputeEffectiveSpacing();
                 }
-                else if (currentRow.GetEffectiveSizing() == SizingMode.Fixed)
+                else if (currentRow.GetEffectiveSizing() == Sizing.Fixed)
                 {
                     totalFixedHeight += currentRow.ActualHeight;
                     totalFixedHeight += currentRow.ComputeEffectiveSpacing();
@@ -1001,7 +1001,7 @@ namespace Northwoods.Go.PanelLayouts
             {
                 var currentRow = kvp.Value;
 
-                if (!IsFinite(currentRow.Height) && (currentRow.GetEffectiveSizing() != SizingMode.Fixed))
+                if (!IsFinite(currentRow.Height) && (currentRow.GetEffectiveSizing() != Sizing.Fixed))
                 {
                     currentRow.ActualHeight = currentRow.ActualHeight * tall;
                 }
