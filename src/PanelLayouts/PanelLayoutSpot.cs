@@ -25,8 +25,8 @@ public sealed class PanelLayoutSpot : PanelLayout {
         GraphObject main = panel.FindMainElement();
 
         Margin margin = main.Margin;
-        double rx = 0;  // attributes to control growth sizing
-        double ry = 0;
+        double rx;  // attributes to control growth sizing
+        double ry;
         double mx = margin.Right + margin.Left;
         double my = margin.Top + margin.Bottom;
 
@@ -53,9 +53,9 @@ public sealed class PanelLayoutSpot : PanelLayout {
         // determine union bounds
         GraphObject locelt = panel.GetLocationElement();
 
-        double w2 = width;
-        double h2 = height;
-        Stretch stretch = Stretch.Default;
+        double w2;
+        double h2;
+        Stretch stretch;
         for (int i = 0; i < count; i++) {
             GraphObject obj = children[i];
             w2 = width;

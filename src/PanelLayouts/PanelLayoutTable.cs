@@ -87,8 +87,8 @@ namespace Northwoods.Go.PanelLayouts
             {
                 // With no real children, row 0 and column 0 are fetched so that those definitions
                 // exist before the 1-by-1 grid is built.
-                RowDefinition rowDefinition = panel.GetRowDefinition(0);
-                ColumnDefinition colDefinition = panel.GetColumnDefinition(0);
+                panel.GetRowDefinition(0);
+                panel.GetColumnDefinition(0);
             }
 
             // save temp info here
@@ -146,7 +146,7 @@ namespace Northwoods.Go.PanelLayouts
 
             var vsum = 0d;
 
-            Stretch fstretch = Stretch.Default;
+            Stretch fstretch;
 
             for (var i = 0; i < nrows; i++)
             {
@@ -210,11 +210,11 @@ namespace Northwoods.Go.PanelLayouts
                                 var realHeight = !double.IsNaN(size.Height);
                                 // This is true only when both dimensions are fixed. A child with
                                 // just one fixed dimension can still stretch along the other.
-                                var realEither = realWidth && realHeight;
+                                var realBoth = realWidth && realHeight;
 
                                 // Only single-cell children with some stretch, in the visible
                                 // range, are queued for the stretch pass.
-                                if (!isSpanned && fstretch != Stretch.None && !realEither && i >= topi && j >= lefti)
+                                if (!isSpanned && fstretch != Stretch.None && !realBoth && i >= topi && j >= lefti)
                                 {
                                     // need to sum maxwidth of all cols/rows that have no set width
                                     // save cols and rows without set width so we can stretch them after the initial calc
@@ -247,10 +247,10 @@ namespace Northwoods.Go.PanelLayouts
 
                                 if (i >= topi && j >= lefti)
                                 {
-                                    var max = ch.MeasuredBounds;
+                                    var mb = ch.MeasuredBounds;
 
-                                    double measuredWidth = System.Math.Max(max.Width + margins, 0);
-                                    double measuredHeight = System.Math.Max(max.Height + marginh, 0);
+                                    double measuredWidth = System.Math.Max(mb.Width + margins, 0);
+                                    double measuredHeight = System.Math.Max(mb.Height + marginh, 0);
 
                                     // A row-spanning child must not set the height of its origin
                                     // row alone. Spans are spread over their rows in the span
@@ -372,7 +372,7 @@ namespace Northwoods.Go.PanelLayouts
 
                 RowDefinition row = panel.GetRowDefinition(ch.Row);
                 ColumnDefinition col = panel.GetColumnDefinition(ch.Column);
-                Rect maxsize = ch.MeasuredBounds;
+                Rect mb = ch.MeasuredBounds;
 
                 var margin = ch.Margin;
                 var margins = margin.Right + margin.Left;
@@ -386,7 +386,7 @@ namespace Northwoods.Go.PanelLayouts
                     // The column keeps the largest natural width, margins included, among its
                     // stretching children. That width becomes its weight when the spare space is
                     // shared out.
-                    columnLackingWidth[ch.Column] = System.Math.Max((maxsize.Width + margins), (double)colwid);
+                    columnLackingWidth[ch.Column] = System.Math.Max((mb.Width + margins), (double)colwid);
                 }
                 else
                 {
@@ -395,7 +395,7 @@ namespace Northwoods.Go.PanelLayouts
 
                 if (row.MeasuredHeight == 0 && rowLackingHeight.TryGetValue(ch.Row, out var rowhgt) && rowhgt.HasValue)
                 {
-                    rowLackingHeight[ch.Row] = System.Math.Max((maxsize.Height + marginh), (double)rowhgt);
+                    rowLackingHeight[ch.Row] = System.Math.Max((mb.Height + marginh), (double)rowhgt);
                 }
                 else
                 {
@@ -409,23 +409,23 @@ namespace Northwoods.Go.PanelLayouts
 
             foreach (var kvp in rowLackingHeight)
             {
-                var loopcount = kvp.Value;
-                if (loopcount.HasValue) // skip if it's already null after checking MeasuredHeight
+                var lackingheight = kvp.Value;
+                if (lackingheight.HasValue) // skip if it's already null after checking MeasuredHeight
                 {
-                    countRow += (double)loopcount;
+                    countRow += (double)lackingheight;
                 }
             }
 
             foreach (var kvp in columnLackingWidth)
             {
-                var loopCount = kvp.Value;
-                if (loopCount.HasValue) // skip if it's already null after checking MeasuredHeight
+                var lackingwidth = kvp.Value;
+                if (lackingwidth.HasValue) // skip if it's already null after checking MeasuredHeight
                 {
-                    countCol += (double)loopCount;
+                    countCol += (double)lackingwidth;
                 }
             }
 
-            var meas = default(Size);
+            Size meas;
             for (var i = 0; i < cc; i++)
             {
                 var ch = toStretch[i];
@@ -433,7 +433,7 @@ namespace Northwoods.Go.PanelLayouts
                 {
                     RowDefinition row = panel.GetRowDefinition(ch.Row);
                     ColumnDefinition col = panel.GetColumnDefinition(ch.Column);
-                    var wid = 0d;
+                    double wid;
                     double hgt;
 
                     if (IsFinite(col.Width))
@@ -477,7 +477,6 @@ namespace Northwoods.Go.PanelLayouts
                         wid = System.Math.Max(0, wid - col.ComputeEffectiveSpacing());
                     }
 
-                    hgt = 0;
                     if (IsFinite(row.Height))
                     {
                         hgt = row.Height;
@@ -545,9 +544,7 @@ namespace Northwoods.Go.PanelLayouts
                         measuredHeight = System.Math.Min(measuredHeight, meas.Height);
                     }
 
-                    var prev = 0d;
-
-                    prev = row.ActualHeight;
+                    var prev = row.ActualHeight;
                     row.ActualHeight = System.Math.Max(row.ActualHeight, measuredHeight);
                     row.MeasuredHeight = System.Math.Max(row.MeasuredHeight, measuredHeight);
                     vsum = row.ActualHeight - prev;
@@ -564,7 +561,7 @@ namespace Northwoods.Go.PanelLayouts
             }
 
             // Second loop to stretch the bigger RowSpanned and ColSpanned children
-            var fp = new Size(0, 0);
+            Size spanExtra;
 
             // These capture each row's height and each column's width before any span grows them.
             // Spans then measure against sizes that don't depend on the order the spans come in.
@@ -649,7 +646,7 @@ namespace Northwoods.Go.PanelLayouts
                         meas.Height = row.Height;
                     }
                     
-                    fp = new Size(0, 0);
+                    spanExtra = new Size(0, 0);
 
                     // initialize it to the min properties of this row and column so we have the minimum props when measuring
                     var spanMinW = col.MinWidth;
@@ -664,7 +661,6 @@ namespace Northwoods.Go.PanelLayouts
                             break;
                         }
                         var nextRow = panel.GetRowDefinition(ch.Row + k);
-                        vsum = 0;
 
                         if (fstretch == Stretch.Fill || fstretch == Stretch.Vertical)
                         {
@@ -686,7 +682,7 @@ namespace Northwoods.Go.PanelLayouts
                             vsum = System.Math.Max(nextRow.MinHeight, double.IsNaN(nextRow.Height) ? (nextRow.MaxHeight) : System.Math.Min(nextRow.Height, nextRow.MaxHeight));
                         }
 
-                        fp.Height += vsum;
+                        spanExtra.Height += vsum;
                         
                         spanMinH += nextRow.MinHeight;
                     }
@@ -698,7 +694,6 @@ namespace Northwoods.Go.PanelLayouts
                             break;
                         }
                         var nextCol = panel.GetColumnDefinition(ch.Column + k);
-                        vsum = 0;
 
                         if (fstretch == Stretch.Fill || fstretch == Stretch.Horizontal)
                         {
@@ -714,13 +709,13 @@ namespace Northwoods.Go.PanelLayouts
                         {
                             vsum = System.Math.Max(nextCol.MinWidth, double.IsNaN(nextCol.Width) ? (nextCol.MaxWidth) : System.Math.Min(nextCol.Width, nextCol.MaxWidth));
                         }
-                        fp.Width += vsum;
+                        spanExtra.Width += vsum;
 
                         spanMinW += nextCol.MinWidth;
                     }
 
-                    meas.Width += fp.Width;
-                    meas.Height += fp.Height;
+                    meas.Width += spanExtra.Width;
+                    meas.Height += spanExtra.Height;
 
                     var margin = ch.Margin;
                     var margins = margin.Right + margin.Left;
@@ -743,11 +738,11 @@ namespace Northwoods.Go.PanelLayouts
                             break;
                         }
                         lastRow = ch.Row + k;
-                        RowDefinition size = panel.GetRowDefinition(ch.Row + k);
+                        RowDefinition rowDef = panel.GetRowDefinition(ch.Row + k);
 
                         // TotalHeight, used here, is the covered rows' current height including
                         // spacing. It is compared against what the spanned child needs.
-                        checkRow += size.TotalHeight;
+                        checkRow += rowDef.TotalHeight;
                     }
 
                     var lrow = panel.GetRowDefinition(lastRow);
@@ -818,8 +813,8 @@ namespace Northwoods.Go.PanelLayouts
                             break;
                         }
                         lastCol = ch.Column + k;
-                        ColumnDefinition size = panel.GetColumnDefinition(ch.Column + k);
-                        checkColumn += size.TotalWidth;
+                        ColumnDefinition colDef = panel.GetColumnDefinition(ch.Column + k);
+                        checkColumn += colDef.TotalWidth;
                     }
 
                     var lcol = panel.GetColumnDefinition(lastCol);
@@ -874,8 +869,8 @@ namespace Northwoods.Go.PanelLayouts
             }
 
             // Update union size now that width and heights of the last Row and Column have been set
-            var unionWidth = 0d;
-            var unionHeight = 0d;
+            double unionWidth;
+            double unionHeight;
 
             Size ds = panel.DesiredSize;
             Size ms = panel.MaxSize;
@@ -1023,8 +1018,8 @@ namespace Northwoods.Go.PanelLayouts
             for (var i = 0; i < cc; i++)
             {
                 Panel ch = rowcols[i];
-                var chw = 0d;
-                var chh = 0d;
+                double chw;
+                double chh;
                 // A TableRow panel spans the full table width at its row's height. A TableColumn
                 // spans the full height at its column's width.
                 if (ch.Type == PanelLayoutTableRow.Instance)
@@ -1145,7 +1140,7 @@ namespace Northwoods.Go.PanelLayouts
             }
 
 
-            var tbl = panel.Part;
+            var part = panel.Part;
 
             row = panel.GetRowDefinition(i);
             col = panel.GetColumnDefinition(j);
@@ -1173,27 +1168,27 @@ namespace Northwoods.Go.PanelLayouts
                     if (col.ActualWidth != 0)
                         left += col.ComputeEffectiveSpacing(System.Math.Max(j, templefti));
 
-                    var measbounds2 = P.MeasuredBounds;
+                    var measbounds = P.MeasuredBounds;
 
                     P._InvalidateTransform(); // no longer need to InvalidateTransform in arrangeChild, so do it separately; just once here
                     var oldBounds = P.ActualBounds;
 
                     // A TableRow panel always starts at the left padding and a TableColumn at the
                     // top padding. Each spans the whole table along its own axis.
-                    P.ActualBounds = new Rect((P.Type == PanelLayoutTableRow.Instance) ? padleft : left, (P.Type == PanelLayoutTableColumn.Instance) ? padtop : top, measbounds2.Width, measbounds2.Height);
+                    P.ActualBounds = new Rect((P.Type == PanelLayoutTableRow.Instance) ? padleft : left, (P.Type == PanelLayoutTableColumn.Instance) ? padtop : top, measbounds.Width, measbounds.Height);
                     P.InvalidArrange = false;
                     // The containing group and the ports are told about a move only when the
                     // bounds really changed, to avoid needless relayouts.
-                    if (!oldBounds.EqualsApproxClose(P.ActualBounds) && tbl != null)
+                    if (!oldBounds.EqualsApproxClose(P.ActualBounds) && part != null)
                     {
-                        tbl.InvalidateContainingGroup();
-                        P._NotifyPorts(tbl);
+                        part.InvalidateContainingGroup();
+                        P._NotifyPorts(part);
                     }
                 }
             }
 
             // loop again, through Rows and Cols (ColSpanning and RowSpanning)
-            var OF = default(Size);
+            Size spanExtra;
             for (var ri = 0; ri < nrows; ri++)
             {
                 RowDefinition currentRowDef = null;
@@ -1226,7 +1221,7 @@ namespace Northwoods.Go.PanelLayouts
                             var child = containedChildren[h];
                             var dw = child.MeasuredBounds;
 
-                            OF = new Size(0, 0);
+                            spanExtra = new Size(0, 0);
 
 
                             // The extra height is taken from rows after the origin that have some
@@ -1242,7 +1237,7 @@ namespace Northwoods.Go.PanelLayouts
 
                                 if (temprow.ActualHeight != 0)
                                 {
-                                    OF.Height += temprow.TotalHeight;
+                                    spanExtra.Height += temprow.TotalHeight;
                                 }
                             }
 
@@ -1258,12 +1253,12 @@ namespace Northwoods.Go.PanelLayouts
 
                                 if (tempCol.ActualWidth != 0)
                                 {
-                                    OF.Width += tempCol.TotalWidth;
+                                    spanExtra.Width += tempCol.TotalWidth;
                                 }
                             }
 
-                            var ex = ColDef.ActualWidth + OF.Width;
-                            var ey = currentRowDef.ActualHeight + OF.Height;
+                            var ex = ColDef.ActualWidth + spanExtra.Width;
+                            var ey = currentRowDef.ActualHeight + spanExtra.Height;
 
                             var defx = left;
                             var defy = top;
@@ -1288,7 +1283,7 @@ namespace Northwoods.Go.PanelLayouts
 
                             // Now that dw and dh have been computed, adjust left, top based on children alignment and f in same way as Grid
 
-                            var lgal = child.Alignment;
+                            var aln = child.Alignment;
                             double fx;
                             double fy;
                             double offsetx;
@@ -1297,22 +1292,22 @@ namespace Northwoods.Go.PanelLayouts
                             // DefaultAlignment, or Center if that isn't a spot. A column alignment
                             // then overrides the horizontal part and a row alignment the vertical
                             // part.
-                            if (lgal.IsDefault()) // if the user did not specify child.Alignment
+                            if (aln.IsDefault()) // if the user did not specify child.Alignment
                             {
-                                lgal = panel.DefaultAlignment;
-                                if (!lgal.IsSpot()) lgal = Spot.Center;
-                                fx = lgal.X;
-                                fy = lgal.Y;
-                                offsetx = lgal.OffsetX;
-                                offsety = lgal.OffsetY;
+                                aln = panel.DefaultAlignment;
+                                if (!aln.IsSpot()) aln = Spot.Center;
+                                fx = aln.X;
+                                fy = aln.Y;
+                                offsetx = aln.OffsetX;
+                                offsety = aln.OffsetY;
 
-                                var tableprop = ColDef.Alignment;
+                                var colprop = ColDef.Alignment;
                                 var rowprop = currentRowDef.Alignment;
 
-                                if (tableprop.IsSpot())
+                                if (colprop.IsSpot())
                                 {
-                                    fx = tableprop.X;
-                                    offsetx = tableprop.OffsetX;
+                                    fx = colprop.X;
+                                    offsetx = colprop.OffsetX;
                                 }
 
                                 if (rowprop.IsSpot())
@@ -1323,10 +1318,10 @@ namespace Northwoods.Go.PanelLayouts
                             }
                             else
                             {
-                                fx = lgal.X;
-                                fy = lgal.Y;
-                                offsetx = lgal.OffsetX;
-                                offsety = lgal.OffsetY;
+                                fx = aln.X;
+                                fy = aln.Y;
+                                offsetx = aln.OffsetX;
+                                offsety = aln.OffsetY;
                             }
 
                             // A non-spot alignment such as None has NaN fractions. The child is
