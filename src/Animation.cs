@@ -53,7 +53,7 @@ namespace Northwoods.Go
         private Point _OriginPoint = Point._Origin;
         private readonly HashSet<Part> _TemporaryParts = new HashSet<Part>();
         private readonly HashSet<GraphObject> _ObjectsToRecompute = new HashSet<GraphObject>();
-        internal ScrollMode _BoundsSkip;
+        internal ScrollMode _SavedScrollMode;
         internal int _CurrentDuration = -1;
         private EasingFunction _CurrentEasing = EaseInOutQuad;
         private double _DebugCurrentTime;
@@ -142,9 +142,6 @@ namespace Northwoods.Go
             Diagram diagram = this._Diagram;
             foreach (var p in this._ObjectsToAnimate) // kvp => { object, AnimationState }
             {
-                var state = p.Value;
-                var end =    state.End; // Dictionary<string, object>
-                var start =  state.Start; // Dictionary<string, object>
                 var obj =    p.Key; // object
                 // The first diagram found among the animated objects is kept. A diagram already
                 // set by Add or AddTemporaryPart takes precedence.
@@ -183,7 +180,7 @@ namespace Northwoods.Go
             }
             // The scroll mode is saved even when it is not changed, and DoCompletion restores it
             // only when IsViewportUnconstrained is set.
-            this._BoundsSkip = diagram.ScrollMode;
+            this._SavedScrollMode = diagram.ScrollMode;
             if (this.IsViewportUnconstrained) diagram._ScrollMode = ScrollMode.Infinite;
             am.SkipState();
             foreach (var n in this._TemporaryParts)
@@ -251,7 +248,7 @@ namespace Northwoods.Go
         /// <returns></returns>
         public Animation Add(object obj, string effectName, object startValue, object endValue, bool cosmetic = false)
         {
-            // do not check AnimationManager.UseTransactionalAnimations nor Part.IsAnimated here, delegate that to Add2
+            // do not check AnimationManager.UseTransactionalAnimations nor Part.IsAnimated here, delegate that to AddEffect
             if (effectName.Equals("Position", StringComparison.OrdinalIgnoreCase))
             {
                 // A "Position" effect whose start and end are nearly equal is dropped, so Points
@@ -286,11 +283,11 @@ namespace Northwoods.Go
                 // differentiate effectName between two separate "Position" AnimatedFunction available for Part objects and all the others
                 if (effectName.Equals("Position", StringComparison.OrdinalIgnoreCase)) effectName = "Position:Part";
             }
-            Add2(obj, effectName, startValue, endValue, cosmetic);
+            AddEffect(obj, effectName, startValue, endValue, cosmetic);
             return this;
         }
 
-        internal void Add2(object obj, string effectName, object startValue, object endValue, bool cosmetic = false)
+        internal void AddEffect(object obj, string effectName, object startValue, object endValue, bool cosmetic = false)
         {
             Dictionary<string, object> start, end;
             var objectsToAnimate = this._ObjectsToAnimate;
@@ -343,11 +340,11 @@ namespace Northwoods.Go
                 state = new AnimationState(start, end, cosmetic);
                 objectsToAnimate.Add(obj, state);
             }
-            object start_effectName;
-            start.TryGetValue(effectName, out start_effectName); // in case this is partial animation, this would give the current value
-            if (start_effectName is Point)
+            object startEffectValue;
+            start.TryGetValue(effectName, out startEffectValue); // in case this is partial animation, this would give the current value
+            if (startEffectValue is Point)
             {
-                var p = (Point)start_effectName;  // could be uninitialized or NaN
+                var p = (Point)startEffectValue;  // could be uninitialized or NaN
                 // A start Point that is not real, such as an uninitialized or NaN value, is
                 // replaced by the origin point.
                 if (!p.IsReal())
@@ -465,7 +462,6 @@ namespace Northwoods.Go
         internal void ModifyObjects(double currentTime)
         {
             int duration = this._CurrentDuration;
-            var objectsToAnimateGetEnumerator = this._ObjectsToAnimate.GetEnumerator();
             // Reversing swaps the start and end maps, so the same functions play the change
             // backwards.
             var isReversing = this._IsReversing;
@@ -554,7 +550,6 @@ namespace Northwoods.Go
                 }
             }
             var reversible =  this._Reversible;
-            var objectsToAnimateGetEnumerator = objectsToAnimate.GetEnumerator();
             var anims = AnimationManager._AnimationProperties;
             foreach (var kvp in objectsToAnimate)
             {
@@ -623,7 +618,7 @@ namespace Northwoods.Go
             diagram.DoUpdate(true);
             if (this.IsViewportUnconstrained)
             {
-                diagram.ScrollMode = this._BoundsSkip;
+                diagram.ScrollMode = this._SavedScrollMode;
             }
             am.RestoreState();
             // RunCount -- can the animation repeat itself?
@@ -873,10 +868,8 @@ namespace Northwoods.Go
             currentTime /= duration / 2.0;
             if (currentTime < 1)
                 return byValue / 2 * currentTime * currentTime + startValue;
-            var a = -byValue / 2;
-            var b = currentTime - 1;
-            currentTime = b;
-            return a * (b * (currentTime - 2) - 1) + startValue;
+            currentTime -= 1;
+            return -byValue / 2 * (currentTime * (currentTime - 2) - 1) + startValue;
         }
 
         /// <summary>
@@ -884,10 +877,8 @@ namespace Northwoods.Go
         /// </summary>
         public static double EaseInQuad(double currentTime, double startValue, double byValue, int duration)
         {
-            var a = byValue;
-            var b = currentTime / duration;
-            currentTime = b;
-            return a * b * currentTime + startValue;
+            currentTime /= duration;
+            return byValue * currentTime * currentTime + startValue;
         }
 
         /// <summary>
@@ -895,10 +886,8 @@ namespace Northwoods.Go
         /// </summary>
         public static double EaseOutQuad(double currentTime, double startValue, double byValue, int duration)
         {
-            var a = -byValue;
-            var b = currentTime / duration;
-            currentTime = b; 
-            return a * b * (currentTime - 2) + startValue;
+            currentTime /= duration;
+            return -byValue * currentTime * (currentTime - 2) + startValue;
         }
 
         /// <summary>

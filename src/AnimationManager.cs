@@ -94,9 +94,9 @@ namespace Northwoods.Go
             var diagram = _Diagram;
 
             // A "Model" reason marks the first animation after a model is loaded.
-            bool InitialAnimation = _AnimationReasons.Contains("Model");
+            bool initialAnimation = _AnimationReasons.Contains("Model");
 
-            if (InitialAnimation)
+            if (initialAnimation)
             {
                 _InitialAnimationOngoing = true;
 
@@ -123,7 +123,7 @@ namespace Northwoods.Go
 
             // When the initial animation is turned off, or nothing was recorded, all pending state
             // is discarded and only a redraw is requested.
-            if ((InitialAnimation && !_IsInitial) || animation._ObjectsToAnimate.Count == 0)
+            if ((initialAnimation && !_IsInitial) || animation._ObjectsToAnimate.Count == 0)
             {
                 _AnimationReasons.Clear();
                 _PendingAnimation = false;
@@ -225,7 +225,7 @@ namespace Northwoods.Go
         {
             var animations = _ActiveAnimations;
 
-            var AM = this;
+            var am = this;
 
             if (!_IsAnimating)
             {
@@ -235,27 +235,27 @@ namespace Northwoods.Go
 
                 void Step()
                 {
-                    if (loop != AM._FrameLoop) return;
-                    if (AM._ToAddSoon.Count > 0)
+                    if (loop != am._FrameLoop) return;
+                    if (am._ToAddSoon.Count > 0)
                     {
                         // Queued animations join the active set at the start of a tick, never
                         // while the set is being iterated.
-                        animations.UnionWith(AM._ToAddSoon);
+                        animations.UnionWith(am._ToAddSoon);
 
-                        AM._ToAddSoon.Clear();
-                        AM._IsAnimating = true;
+                        am._ToAddSoon.Clear();
+                        am._IsAnimating = true;
                     }
 
-                    if (!AM._IsAnimating) return;
+                    if (!am._IsAnimating) return;
                     if (animations.Count == 0) return;
 
 
                     // Iterates over a snapshot so ticks that complete an animation can remove it
                     // from the active set safely.
-                    AM._SteppingAnimations.UnionWith(animations);
+                    am._SteppingAnimations.UnionWith(animations);
 
-                    /// continue stepping through a var number of animations at every tick
-                    foreach (var anim in AM._SteppingAnimations)
+                    // continue stepping through a var number of animations at every tick
+                    foreach (var anim in am._SteppingAnimations)
                     {
                         if (anim._IsAnimating)
                         {
@@ -269,29 +269,29 @@ namespace Northwoods.Go
                         }
                     }
 
-                    AM._SteppingAnimations.Clear();
+                    am._SteppingAnimations.Clear();
 
                     // If every animation finished during this tick, the loop still re-requests a
                     // frame but skips the redraw.
-                    if (!AM._IsAnimating)
+                    if (!am._IsAnimating)
                     {
-                        AM._Diagram.RequestFrame(Step);
+                        am._Diagram.RequestFrame(Step);
                         return;
                     }
 
                     // The per-frame redraw runs with undo recording and source bindings
                     // suppressed, then restores them.
-                    AM.SkipState();
+                    am.SkipState();
 
-                    AM._Diagram.Immediate();
+                    am._Diagram.Immediate();
 
 
-                    AM.RestoreState();
+                    am.RestoreState();
 
-                    AM._Diagram.RequestFrame(Step);
+                    am._Diagram.RequestFrame(Step);
                 }
 
-                AM._Diagram.RequestFrame(Step);
+                am._Diagram.RequestFrame(Step);
             }
             else AddSoon(animation);
         }
@@ -421,7 +421,7 @@ namespace Northwoods.Go
             _DefaultAnimation.AddCollapsedNode(node, rootNode);
             // Adds a zero-length position tween so the root node stays part of the animation while
             // children collapse into it.
-            _DefaultAnimation.Add2(rootNode, "Position", rootNode.Position, rootNode.Position);
+            _DefaultAnimation.AddEffect(rootNode, "Position", rootNode.Position, rootNode.Position);
             _SaveRoutes(node);
         }
 
@@ -435,7 +435,7 @@ namespace Northwoods.Go
             if (!_Diagram.IsInitialLayoutCompleted) oldpos = newpos;
 
 
-            _DefaultAnimation.Add2(_Diagram, "Position", oldpos, newpos);
+            _DefaultAnimation.AddEffect(_Diagram, "Position", oldpos, newpos);
         }
         internal void AddDiagramScale(double oldscale, double newscale)
         {
@@ -689,11 +689,11 @@ namespace Northwoods.Go
             { "DesiredSize",
                 (obj, starts, ends, easing, currentTime, duration, animation) =>
                 {
-                    var part = obj as GraphObject;
+                    var graphObject = obj as GraphObject;
                     var orig = (Size)starts;
                     var dest = (Size)ends;
 
-                    part.DesiredSize = new Size(
+                    graphObject.DesiredSize = new Size(
                         easing(currentTime, orig.Width, dest.Width - orig.Width, duration),
                         easing(currentTime, orig.Height, dest.Height - orig.Height, duration)
                     );
@@ -704,58 +704,58 @@ namespace Northwoods.Go
             { "Width",
                 (obj, starts, ends, easing, currentTime, duration, animation) =>
                 {
-                    GraphObject part = obj as GraphObject;
+                    GraphObject graphObject = obj as GraphObject;
                     double orig = Convert.ToDouble(starts);
                     double dest = Convert.ToDouble(ends);
-                    part.Width = easing(currentTime, orig, dest - orig, duration);
+                    graphObject.Width = easing(currentTime, orig, dest - orig, duration);
                 }},
             { "Height",
                 (obj, starts, ends, easing, currentTime, duration, animation) =>
                 {
-                    GraphObject part = obj as GraphObject;
+                    GraphObject graphObject = obj as GraphObject;
                     double orig = Convert.ToDouble(starts);
                     double dest = Convert.ToDouble(ends);
-                    part.Height = easing(currentTime, orig, dest - orig, duration);
+                    graphObject.Height = easing(currentTime, orig, dest - orig, duration);
                 }},
             { "Fill",
                 (obj, starts, ends, easing, currentTime, duration, animation) =>
                 {
-                    Shape part = obj as Shape;
+                    Shape shape = obj as Shape;
                     double[] orig = starts as double[];
                     double[] dest = ends as double[];
-                    part.Fill = new Brush(StaticEaseColor(orig, dest, currentTime, duration, easing));
+                    shape.Fill = new Brush(StaticEaseColor(orig, dest, currentTime, duration, easing));
                 }},
             { "Stroke",
                 (obj, starts, ends, easing, currentTime, duration, animation) =>
                 {
-                    Shape part = obj as Shape;
+                    Shape shape = obj as Shape;
                     double[] orig = starts as double[];
                     double[] dest = ends as double[];
-                    part.Stroke = new Brush(StaticEaseColor(orig, dest, currentTime, duration, easing));
+                    shape.Stroke = new Brush(StaticEaseColor(orig, dest, currentTime, duration, easing));
                 }},
             { "StrokeWidth",
                 (obj, starts, ends, easing, currentTime, duration, animation) =>
                 {
-                    Shape part = obj as Shape;
+                    Shape shape = obj as Shape;
                     double orig = Convert.ToDouble(starts);
                     double dest = Convert.ToDouble(ends);
-                    part.StrokeWidth = easing(currentTime, orig, dest - orig, duration);
+                    shape.StrokeWidth = easing(currentTime, orig, dest - orig, duration);
                 }},
             { "StrokeDashOffset",
                 (obj, starts, ends, easing, currentTime, duration, animation) =>
                 {
-                    Shape part = obj as Shape;
+                    Shape shape = obj as Shape;
                     float orig = Convert.ToSingle(starts);
                     float dest = Convert.ToSingle(ends);
-                    part.StrokeDashOffset = (float)easing(currentTime, orig, dest - orig, duration);
+                    shape.StrokeDashOffset = (float)easing(currentTime, orig, dest - orig, duration);
                 }},
             { "Background",
                 (obj, starts, ends, easing, currentTime, duration, animation) =>
                 {
-                    GraphObject part = obj as GraphObject;
+                    GraphObject graphObject = obj as GraphObject;
                     double[] orig = starts as double[];
                     double[] dest = ends as double[];
-                    part.Background = new Brush(StaticEaseColor(orig, dest, currentTime, duration, easing));
+                    graphObject.Background = new Brush(StaticEaseColor(orig, dest, currentTime, duration, easing));
                 }},
             { "Opacity",
                 (obj, starts, ends, easing, currentTime, duration, animation) =>
@@ -778,10 +778,10 @@ namespace Northwoods.Go
             { "Angle",
                 (obj, starts, ends, easing, currentTime, duration, animation) =>
                 {
-                    GraphObject part = obj as GraphObject;
+                    GraphObject graphObject = obj as GraphObject;
                     double orig = Convert.ToDouble(starts);
                     double dest = Convert.ToDouble(ends);
-                    part.Angle = easing(currentTime, orig, dest - orig, duration);
+                    graphObject.Angle = easing(currentTime, orig, dest - orig, duration);
                 }}
         };
     }
