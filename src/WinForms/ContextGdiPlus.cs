@@ -360,8 +360,7 @@ namespace Northwoods.Go.WinForms {
     public void Rect(double x, double y, double width, double height) => _CurrentPath?.AddRectangle(new RectangleF((float)x, (float)y, (float)width, (float)height));
 
     public void DrawImage(ImageElement pictureElement, double sx, double sy, double? sw, double? sh, double? dx, double? dy, double? dw, double? dh) {
-      var p = pictureElement;
-      var img = ImageConversions.GetPlatformImage(p);
+      var img = ImageConversions.GetPlatformImage(pictureElement);
       if (img == null) return;
       var src = new RectangleF((float)sx, (float)sy, (float)sw.Value, (float)sh.Value);
       // A destination rectangle, not three points: Mono's libgdiplus ignores Graphics.Transform for the
@@ -517,11 +516,11 @@ namespace Northwoods.Go.WinForms {
       g.CenterColor = Color.White;
       g.SurroundColors = new Color[] { Color.Black };
       _GradientArr.Add(g);
-      var r0r = new GradientRef(_GradientIdx++, w, h);
-      ConstructedGradients[(b, w, h)] = r0r;
+      var gradRef = new GradientRef(_GradientIdx++, w, h);
+      ConstructedGradients[(b, w, h)] = gradRef;
       // Only the most recent radial ellipse is kept, and Fill uses it for any path gradient brush.
       _RadialEllipse = path;
-      return r0r;
+      return gradRef;
     }
 
     public void AddColorStops(GradientRef grad, IDictionary<float, string> stops) {

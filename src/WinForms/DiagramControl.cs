@@ -140,14 +140,14 @@ namespace Northwoods.Go.WinForms
             {
                 VerticalScrollBar.Scroll -= _VertScrollHandler;
                 _VertScrollHandler = null;    // dispose of these event handler references
-                ((Component)VerticalScrollBar).Dispose();
+                VerticalScrollBar.Dispose();
                 VerticalScrollBar = null;
             }
             if (HorizontalScrollBar != null)
             {
                 HorizontalScrollBar.Scroll -= _HorizScrollHandler;
                 _HorizScrollHandler = null;  // dispose of these event handler references
-                ((Component)HorizontalScrollBar).Dispose();
+                HorizontalScrollBar.Dispose();
                 HorizontalScrollBar = null;
             }
             Diagram?.Cleanup();
@@ -661,7 +661,7 @@ namespace Northwoods.Go.WinForms
             if (source != null) // send mousemove to source tool for scrolling/panning if needed
             {
                 source.IsMouseOverDiagram = true;
-                var evt = CommonEvent(e, "dragover");
+                CommonEvent(e, "dragover");
                 source.CurrentTool.DoMouseMove();
                 if (source.CurrentTool.IsBeyondDragSize()) source.LastTouchCount = 0;
             }
@@ -808,8 +808,8 @@ namespace Northwoods.Go.WinForms
             var oPosW = r.Position.Offset(s.Width, s.Height);
             var oX = Diagram.TransformDocToView(p).X;
             var oY = Diagram.TransformDocToView(p).Y;
-            var oWidth = Diagram.TransformDocToView(oPosW).X;
-            var oHeight = Diagram.TransformDocToView(oPosW).Y;
+            var oRight = Diagram.TransformDocToView(oPosW).X;
+            var oBottom = Diagram.TransformDocToView(oPosW).Y;
             var oPos = Diagram.Position;
             var normalX = Diagram.TransformDocToView(oPos).X;
             // When the diagram position gives NaN, fall back to a content edge so the comparisons
@@ -826,11 +826,11 @@ namespace Northwoods.Go.WinForms
 
             // A bar is needed when the content is taller than the client area, or when the
             // viewport sits beyond either end of the content.
-            var vertical = oHeight - oY > cs.Height || (normalY > oY || normalY < oHeight - cs.Height);
+            var vertical = oBottom - oY > cs.Height || (normalY > oY || normalY < oBottom - cs.Height);
             var needVert = vsb != null && vertical && Diagram.HasVerticalScrollbar &&
                            Diagram.AllowVerticalScroll;
 
-            var horizontal = oWidth - oX > cs.Width || (normalX > oX || normalX < oWidth - cs.Width);
+            var horizontal = oRight - oX > cs.Width || (normalX > oX || normalX < oRight - cs.Width);
             var needHorz = hsb != null && horizontal && Diagram.HasHorizontalScrollbar &&
                            Diagram.AllowHorizontalScroll;
 
@@ -855,17 +855,17 @@ namespace Northwoods.Go.WinForms
 
             // Measure again with the shrunken client size. A scroll bar in one direction takes
             // room from the other direction and can make the second bar necessary too.
-            vertical = oHeight - oY > cs.Height || (normalY > oY || normalY < oHeight - cs.Height);
+            vertical = oBottom - oY > cs.Height || (normalY > oY || normalY < oBottom - cs.Height);
             needVert = vsb != null && vertical && Diagram.HasVerticalScrollbar &&
                        Diagram.AllowVerticalScroll;
 
-            horizontal = oWidth - oX > cs.Width || (normalX > oX || normalX < oWidth - cs.Width);
+            horizontal = oRight - oX > cs.Width || (normalX > oX || normalX < oRight - cs.Width);
             needHorz = hsb != null && horizontal && Diagram.HasHorizontalScrollbar &&
                        Diagram.AllowHorizontalScroll;
 
             // Hold the re-entry guard from the first bar change until both bars are done.
             _UpdatingScrollBars = true;
-            bool changedVertical = false;
+            bool changedVisibility = false;
             if (vsb != null)
             {
                 // Clamp the scroll position so the viewport never shows past the content's far
@@ -873,10 +873,10 @@ namespace Northwoods.Go.WinForms
                 // expected 700, so a normalY of 900 drops to 700. This clamp applies only when
                 // expected is above the content's start, because a short document keeps oY as the
                 // floor set below.
-                var expected = (int)oHeight - cs.Height;
+                var expected = (int)oBottom - cs.Height;
                 if (normalY > expected && expected > oY)
                 {
-                    normalY = (double)expected;
+                    normalY = expected;
                 }
                 if (normalY < oY)
                 {
@@ -884,10 +884,10 @@ namespace Northwoods.Go.WinForms
                 }
                 // Maximum is the larger of the content end and the viewport end, less 12, and
                 // never below the position, so setting Value afterwards stays within range.
-                // Example: oHeight 1000, normalY 700 and a client height of 300 give 1000 - 12 =
+                // Example: oBottom 1000, normalY 700 and a client height of 300 give 1000 - 12 =
                 // 988.
-                var num = (int)Math.Max(oHeight, normalY + cs.Height) - 12;
-                num = (int)Math.Max((double)num, normalY);
+                var maximum = (int)Math.Max(oBottom, normalY + cs.Height) - 12;
+                maximum = (int)Math.Max(maximum, normalY);
                 if (vsb.Minimum != oY)
                 {
                     vsb.Minimum = (int)oY;
@@ -895,20 +895,20 @@ namespace Northwoods.Go.WinForms
                 // If the current Value lies above the new Maximum, move Value down before lowering
                 // Maximum. WinForms scroll bars keep Minimum <= Value <= Maximum, so this order
                 // avoids an out-of-range change.
-                if (vsb.Value > num && vsb.Value != normalY)
+                if (vsb.Value > maximum && vsb.Value != normalY)
                 {
                     Diagram._ScrollTop = vsb.Value = (int)normalY;
                 }
-                if (vsb.Maximum != num)
+                if (vsb.Maximum != maximum)
                 {
-                    vsb.Maximum = num;
+                    vsb.Maximum = maximum;
                 }
                 if (vsb.Value != normalY)
                 {
                     Diagram._ScrollTop = vsb.Value = (int)normalY;
                 }
                 if (vsb.Visible != needVert)
-                    changedVertical = true;
+                    changedVisibility = true;
                 Diagram._HasVScroll = vsb.Visible = needVert;
                 // A bar can stay enabled but hidden when scrolling is disallowed, because Enabled
                 // follows only the content measurement.
@@ -916,28 +916,28 @@ namespace Northwoods.Go.WinForms
             }
             if (hsb != null)
             {
-                var expected = (int)oWidth - cs.Width;
+                var expected = (int)oRight - cs.Width;
                 if (normalX > expected && expected > oX)
                 {
-                    normalX = (double)expected;
+                    normalX = expected;
                 }
                 if (normalX < oX)
                 {
                     normalX = oX;
                 }
-                var num2 = (int)Math.Max(oWidth, normalX + cs.Width) - 12;
-                num2 = (int)Math.Max((double)num2, normalX);
+                var maximum = (int)Math.Max(oRight, normalX + cs.Width) - 12;
+                maximum = (int)Math.Max(maximum, normalX);
                 if (hsb.Minimum != oX)
                 {
                     hsb.Minimum = (int)oX;
                 }
-                if (hsb.Value > num2 && hsb.Value != normalX)
+                if (hsb.Value > maximum && hsb.Value != normalX)
                 {
                     Diagram._ScrollLeft = hsb.Value = (int)normalX;
                 }
-                if (hsb.Maximum != num2)
+                if (hsb.Maximum != maximum)
                 {
-                    hsb.Maximum = num2;
+                    hsb.Maximum = maximum;
                 }
                 if (hsb.Value != normalX)
                 {
@@ -947,12 +947,12 @@ namespace Northwoods.Go.WinForms
                 // Any such change requires LayoutScrollBars to recompute LargeChange and the
                 // diagram flags.
                 if (hsb.Visible != needHorz)
-                    changedVertical = true;
+                    changedVisibility = true;
                 Diagram._HasHScroll = hsb.Visible = needHorz;
                 hsb.Enabled = horizontal;
             }
             _UpdatingScrollBars = false;
-            if (changedVertical)
+            if (changedVisibility)
                 LayoutScrollBars(false);
         }
     }

@@ -137,7 +137,7 @@ namespace Northwoods.Go.WinForms
     /// </summary>
     private void UpdateBorderWidths()
     {
-      System.Drawing.Size newBorderSize = _BorderSize;
+      System.Drawing.Size newBorderSize;
 
       switch (BorderStyle)
       {
@@ -320,13 +320,12 @@ namespace Northwoods.Go.WinForms
     private InputEvent CommonEvent(EventArgs e, string eventType)
     {
       // Swap input event objects, so that the input property of the event argument is the previous event
-      var prev = Diagram.PreviousInput;
+      var nevent = Diagram.PreviousInput;
       // The two InputEvent objects swap roles, so PreviousInput keeps the last event and the
       // returned object, now LastInput, is reused and refilled.
       Diagram.PreviousInput = Diagram.LastInput;
-      Diagram.LastInput = prev;
+      Diagram.LastInput = nevent;
 
-      InputEvent nevent = prev;
       nevent.Diagram = Diagram;
       nevent.Event = e;
       nevent.EventType = eventType;
@@ -568,8 +567,7 @@ namespace Northwoods.Go.WinForms
       nevent.Bubbles = true;
       // Only the direction of the wheel is passed on. For example, 120 and 360 both become 1, and
       // -240 becomes -1.
-      var delta = (e.Delta > 0) ? 1 : -1;
-      nevent.Delta = delta;
+      nevent.Delta = (e.Delta > 0) ? 1 : -1;
       nevent.DeltaMode = 0;
 
       Diagram.DoMouseWheel();
@@ -593,7 +591,7 @@ namespace Northwoods.Go.WinForms
 
       Diagram.IsMouseOverDiagram = false;
 
-      var nevent = CommonEvent(e, "mouseout");
+      CommonEvent(e, "mouseout");
 
       // Allow tools to react to mouse leaving the diagram
       var tool = Diagram.CurrentTool;
@@ -757,7 +755,7 @@ namespace Northwoods.Go.WinForms
 
       Diagram.IsMouseOverDiagram = false;
 
-      var nevent = CommonEvent(e, "dragleave");
+      CommonEvent(e, "dragleave");
 
       // Allow tools to react to mouse leaving the diagram
       Tool tool = Diagram.CurrentTool;
@@ -883,10 +881,10 @@ namespace Northwoods.Go.WinForms
 
       // A bar is needed when the content is bigger than the view or the viewport lies outside it.
       // For example, a height of 310 in a 300-high view needs a vertical bar.
-      bool wideBounds = (rh - th) > clientSize.Height || oh > th || oh < (rh - clientSize.Height);
-      bool showVertScroll = vscroll != null && wideBounds && Diagram.HasVerticalScrollbar && Diagram.AllowVerticalScroll;
-      bool highBounds = (rw - tw) > clientSize.Width || ow > tw || ow < (rw - clientSize.Width);
-      bool showHorizScroll = hscroll != null && highBounds && Diagram.HasHorizontalScrollbar && Diagram.AllowHorizontalScroll;
+      bool vertOverflow = (rh - th) > clientSize.Height || oh > th || oh < (rh - clientSize.Height);
+      bool showVertScroll = vscroll != null && vertOverflow && Diagram.HasVerticalScrollbar && Diagram.AllowVerticalScroll;
+      bool horizOverflow = (rw - tw) > clientSize.Width || ow > tw || ow < (rw - clientSize.Width);
+      bool showHorizScroll = hscroll != null && horizOverflow && Diagram.HasHorizontalScrollbar && Diagram.AllowHorizontalScroll;
 
       // if we need either scroll bar, recompute the available area
       if (showVertScroll)
@@ -908,10 +906,10 @@ namespace Northwoods.Go.WinForms
       }
 
       // while we're here, recompute whether the scroll bars will be visible or not
-      wideBounds = (rh - th) > clientSize.Height || oh > th || oh < (rh - clientSize.Height);
-      showVertScroll = vscroll != null && wideBounds && Diagram.HasVerticalScrollbar && Diagram.AllowVerticalScroll;
-      highBounds = (rw - tw) > clientSize.Width || ow > tw || ow < (rw - clientSize.Width);
-      showHorizScroll = hscroll != null && highBounds && Diagram.HasHorizontalScrollbar && Diagram.AllowHorizontalScroll;
+      vertOverflow = (rh - th) > clientSize.Height || oh > th || oh < (rh - clientSize.Height);
+      showVertScroll = vscroll != null && vertOverflow && Diagram.HasVerticalScrollbar && Diagram.AllowVerticalScroll;
+      horizOverflow = (rw - tw) > clientSize.Width || ow > tw || ow < (rw - clientSize.Width);
+      showHorizScroll = hscroll != null && horizOverflow && Diagram.HasHorizontalScrollbar && Diagram.AllowHorizontalScroll;
 
       _UpdatingScrollBars = true;
       bool layout = false;
@@ -944,7 +942,7 @@ namespace Northwoods.Go.WinForms
         Diagram._HasVScroll = vscroll.Visible = showVertScroll;
         // Enabled follows only the bounds. A bar hidden by the diagram's scrollbar settings still
         // reflects whether scrolling would be possible.
-        vscroll.Enabled = wideBounds;
+        vscroll.Enabled = vertOverflow;
       }
       if (hscroll != null)
       {
@@ -967,7 +965,7 @@ namespace Northwoods.Go.WinForms
         if (hscroll.Visible != showHorizScroll)
           layout = true;
         Diagram._HasHScroll = hscroll.Visible = showHorizScroll;
-        hscroll.Enabled = highBounds;
+        hscroll.Enabled = horizOverflow;
       }
 
       // The guard is cleared before relayout, which runs only when a bar's visibility changed.
@@ -978,7 +976,6 @@ namespace Northwoods.Go.WinForms
 
     // Flag to prevent recursion while updating/laying out scroll bars
     private bool _UpdatingScrollBars = false;
-    private HashSet<OverviewControl> PendingOverviews = new HashSet<OverviewControl>();
 
   } // end DiagramControlGdiPlus class
   #endregion

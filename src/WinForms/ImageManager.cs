@@ -255,23 +255,23 @@ internal static class BitmapExtensions
 {
   public static SKImage AsSKImage(this System.Drawing.Image image)
   {
-    using var skBitmap = new System.Drawing.Bitmap(image);
-    return skBitmap.ToSKImage();
+    using var bitmap = new System.Drawing.Bitmap(image);
+    return bitmap.ToSKImage();
   }
 
   public static SKImage AsSKImage(this System.Drawing.Icon icon)
   {
-    using var skBitmap = icon.ToBitmap();
-    return skBitmap.ToSKImage();
+    using var bitmap = icon.ToBitmap();
+    return bitmap.ToSKImage();
   }
 
   public static SKImage AsSKImage(this byte[] bytes)
   {
     using (var ms = new MemoryStream(bytes))
     {
-      using (var skBitmap = new System.Drawing.Bitmap(ms))
+      using (var bitmap = new System.Drawing.Bitmap(ms))
       {
-        return skBitmap.ToSKImage();
+        return bitmap.ToSKImage();
       }
     }
   }

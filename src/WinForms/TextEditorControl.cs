@@ -111,11 +111,11 @@ internal sealed class TextEditorControl : TextBox, IHostInfo, IShowHidable
   /// <exclude />
   protected override void OnTextChanged(EventArgs e)
   {
-    var g = System.Windows.Forms.TextRenderer.MeasureText(Text, Font);
+    var size = System.Windows.Forms.TextRenderer.MeasureText(Text, Font);
     // Resizes to fit the typed text, with 20 pixels of horizontal padding and a minimum height of
     // 20.
-    Width = g.Width + 20;
-    Height = Math.Max(g.Height + 6, 20);
+    Width = size.Width + 20;
+    Height = Math.Max(size.Height + 6, 20);
     base.OnTextChanged(e);
   }
 
@@ -166,7 +166,7 @@ internal sealed class TextEditorControl : TextBox, IHostInfo, IShowHidable
     if (_Diagram is null || _Tool is null || _Tool.TextBlock is null)
       return new System.Drawing.Rectangle(0, 0, 100, 100);
     var tb = _Tool.TextBlock;
-    var g = System.Windows.Forms.TextRenderer.MeasureText(Text, Font);
+    var size = System.Windows.Forms.TextRenderer.MeasureText(Text, Font);
     var scalecanvas = _Diagram.Scale * _Diagram._PixelRatio;
     var pt = tb.GetDocumentPoint(Spot.TopLeft);
     var pos = _Diagram.Position;  // in document coordinates
@@ -175,8 +175,8 @@ internal sealed class TextEditorControl : TextBox, IHostInfo, IShowHidable
     var x = (pt.X - pos.X) * scalecanvas;
     var y = (pt.Y - pos.Y) * scalecanvas;
     return new System.Drawing.Rectangle((int)x, (int)y,
-      Math.Max(g.Width + 6, 20),
-      Math.Max(g.Height + 6, 20));
+      Math.Max(size.Width + 6, 20),
+      Math.Max(size.Height + 6, 20));
   }
 
   /// <summary>
