@@ -235,8 +235,8 @@ namespace Northwoods.Go
                 }
                 else
                 {
-                    Panel? flexspace = oldval as Panel;
-                    if (flexspace != null && _Placeholder.IsContainedBy(flexspace))
+                    Panel? panel = oldval as Panel;
+                    if (panel != null && _Placeholder.IsContainedBy(panel))
                     {
                         _Placeholder = null;
                     }
@@ -311,7 +311,7 @@ namespace Northwoods.Go
                 if (mem is Node && mem.IsVisible() && mem.InvalidArrange) return false;
                 // A link connected to the group itself does not block it, since that link cannot
                 // be routed until the group has been arranged.
-                if (mem is Link && ((Link)mem).IsVisible() && mem.InvalidArrange && ((Link)mem).FromNode != this && ((Link)mem).ToNode != this) return false;
+                if (mem is Link && mem.IsVisible() && mem.InvalidArrange && ((Link)mem).FromNode != this && ((Link)mem).ToNode != this) return false;
             }
             return true;
         }
@@ -610,7 +610,7 @@ namespace Northwoods.Go
             CommandHandler cmd = diagram.CommandHandler;
             // Only unnested parts are checked, since a part nested inside another part in the
             // collection moves along with it.
-            IEnumerable<Part> parts = Part.FindUnnestedNodes(coll);
+            IEnumerable<Part> parts = Part.FindUnnestedParts(coll);
             foreach (Part p in parts)
             {
                 // An empty collection returns true; no diagram always returns false.
@@ -633,7 +633,7 @@ namespace Northwoods.Go
             Diagram? diagram = Diagram;
             if (diagram == null) return false;
             CommandHandler cmd = diagram.CommandHandler;
-            IEnumerable<Part> parts = Part.FindUnnestedNodes(coll);
+            IEnumerable<Part> parts = Part.FindUnnestedParts(coll);
             bool added = true;
             foreach (Part p in parts)
             {

@@ -412,7 +412,7 @@ namespace Northwoods.Go
             int lastside = 0;
             var accum = 0.0;
             var scale = 1.0;
-            Point start = default(Point), end = default(Point);
+            Point start = default(Point), end;
             var wSide = 0.0;
             var hSide = 0.0;
             for (int i = 0; i < linkinfos.Count; i++)

@@ -59,7 +59,7 @@ namespace Northwoods.Go
         }
 
         // the parts of coll that are not members (at any depth) of a group that is also in coll
-        internal static IEnumerable<Part> FindUnnestedNodes(IEnumerable<Part> coll)
+        internal static IEnumerable<Part> FindUnnestedParts(IEnumerable<Part> coll)
         {
             HashSet<Part> all = new HashSet<Part>(coll);
             List<Part> found = new List<Part>();

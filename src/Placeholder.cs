@@ -32,7 +32,6 @@ namespace Northwoods.Go
     protected override void CloneProtected(GraphObject c)
     {
       base.CloneProtected(c);
-      var copy = (Placeholder)c;
     }
 
     private protected override bool ContainsProtected(Point p)
@@ -104,10 +103,10 @@ namespace Northwoods.Go
         var emang = em.GetDocumentAngle();
         adorn.Angle = emang;
         double bworAdorned = 0;
-        var shape3 = em as Shape;
-        if (shape3 != null)
+        var shape = em as Shape;
+        if (shape != null)
         {
-          bworAdorned = shape3.StrokeWidth;
+          bworAdorned = shape.StrokeWidth;
         }
 
         var emscale = em.GetDocumentScale();
@@ -166,16 +165,16 @@ namespace Northwoods.Go
     [Undocumented]
     protected Rect ComputeBorder()
     {
-      var grp = this.Part;
-      var group = grp as Group;
+      var part = this.Part;
+      var group = part as Group;
       if (group != null)
       {
         // while the DraggingTool is running, let it compute the border so that
         // the group does not shrink when member parts are being dragged
-        var diagram = grp.Diagram;
+        var diagram = part.Diagram;
         // While dragging, the group's border comes from the DraggingTool, starting from the saved
         // bounds, so the group does not shrink under members being moved out of it.
-        if (diagram != null && !grp.Layer.IsTemporary && group.ComputesBoundsAfterDrag && this._SavedBounds.IsReal())
+        if (diagram != null && !part.Layer.IsTemporary && group.ComputesBoundsAfterDrag && this._SavedBounds.IsReal())
         {
           var draggingTool = diagram.ToolManager.FindTool("Dragging") as Northwoods.Go.Tools.DraggingTool;
           if (draggingTool != null && draggingTool == diagram.CurrentTool)
@@ -187,29 +186,29 @@ namespace Northwoods.Go
         }
       }
 
-      var memberboundsinner = this.ComputeMemberBounds();
-      var paddinginner = _Padding;
-      Rect bndsinner;
+      var memberbounds = this.ComputeMemberBounds();
+      var padding = _Padding;
+      Rect bnds;
       // A collapsed group's border shrinks to a zero-size point, placed at the member bounds'
       // top-left minus the padding.
       if (group != null && !group.IsSubGraphExpanded)
       {
-        bndsinner = new Rect(memberboundsinner.X - paddinginner.Left, memberboundsinner.Y - paddinginner.Top, 0, 0);
+        bnds = new Rect(memberbounds.X - padding.Left, memberbounds.Y - padding.Top, 0, 0);
       }
       else
       {
         // Width and height are clamped at 0 so that negative padding cannot produce a
         // negative-size border.
-        bndsinner = new Rect(memberboundsinner.X - paddinginner.Left, memberboundsinner.Y - paddinginner.Top,
-          Math.Max(memberboundsinner.Width + paddinginner.Left + paddinginner.Right, 0),
-          Math.Max(memberboundsinner.Height + paddinginner.Top + paddinginner.Bottom, 0));
+        bnds = new Rect(memberbounds.X - padding.Left, memberbounds.Y - padding.Top,
+          Math.Max(memberbounds.Width + padding.Left + padding.Right, 0),
+          Math.Max(memberbounds.Height + padding.Top + padding.Bottom, 0));
       }
       if (group != null && group.ComputesBoundsIncludingLocation)
       {
         // Makes the border reach the group's location even when the members lie elsewhere.
-        if (grp.Location.IsReal()) bndsinner = bndsinner.Union(grp.Location);
+        if (part.Location.IsReal()) bnds = bnds.Union(part.Location);
       }
-      return bndsinner;
+      return bnds;
     }
 
     /// <summary>
