@@ -376,13 +376,13 @@ namespace Northwoods.Go
             ResizeLater();
         }
 
-        internal void DisableTempPixelRatio(bool b)
+        internal void DisableTempPixelRatio(bool immediate)
         {
             if (_SavedPixelRatio == 0) return;
             _PixelRatio = _SavedPixelRatio;
             _SavedPixelRatio = 0;
             ResizeLater();
-            if (b) Immediate();
+            if (immediate) Immediate();
         }
         #endregion
 
@@ -524,7 +524,7 @@ namespace Northwoods.Go
             var c = Control;
             if (c != null && c.IsHandleCreated && !c.IsDisposed)
             {
-                c.BeginInvoke((Action)(() => DoUpdate(false)));
+                c.BeginInvoke(() => DoUpdate(false));
             }
         }
 
@@ -563,11 +563,11 @@ namespace Northwoods.Go
 
         /// <summary>
         /// Validates the parts, performs invalid layouts, updates the document bounds and scroll bars
-        /// and redraws; a queued update (b false) does nothing once another update has run.
+        /// and redraws; a queued update (force false) does nothing once another update has run.
         /// </summary>
-        internal void DoUpdate(bool b)
+        internal void DoUpdate(bool force)
         {
-            if (!b && !_UpdateQueued) return;
+            if (!force && !_UpdateQueued) return;
             if (_InDoUpdate) return;
             _InDoUpdate = true;
             try

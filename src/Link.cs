@@ -588,7 +588,7 @@ namespace Northwoods.Go
         {
             int n = _Points.Count;
             if (n == 0) return Point._Origin;
-            double angle = 0;
+            double angle;
             Point p;
             double idx = elt.SegmentIndex;
             if (double.IsNegativeInfinity(idx) || n == 1)

@@ -53,7 +53,6 @@ namespace Northwoods.Go
     protected override void CloneProtected(GraphObject c)
     {
       base.CloneProtected(c);
-      var copy = (Picture)c;
     }
 
     [Undocumented]
@@ -80,7 +79,7 @@ namespace Northwoods.Go
         {
           // Removes only the entry for this source; Pictures that already hold that ImageElement
           // keep it until their Source is set again.
-          if (Diagram._ImageManager.PictureMap.TryGetValue(source, out var element))
+          if (Diagram._ImageManager.PictureMap.TryGetValue(source, out _))
             cache.Remove(source);
         } //remove one item.
         else
@@ -128,7 +127,7 @@ namespace Northwoods.Go
         var old = this._Element;
         // Reference comparison, so assigning the same ImageElement again raises no change event
         // and fires no callbacks.
-        if ((object)old != value)
+        if (old != value)
         {
           var diagram = this.Diagram;
           // The diagram indexes Pictures by element, so the old registration must be dropped
@@ -170,13 +169,12 @@ namespace Northwoods.Go
             }
             else
             {
-              var image = value;
               // Event handlers are attached once per element, however many Pictures share it; the
               // flag keeps later Pictures from attaching them again.
-              if (!image._AttachedEvents)
+              if (!value._AttachedEvents)
               {
-                image.AttachEvents();
-                image._AttachedEvents = true;
+                value.AttachEvents();
+                value._AttachedEvents = true;
               }
             }
           }
@@ -184,10 +182,6 @@ namespace Northwoods.Go
           this.InvalidateDraw();
         }
       }
-    }
-
-    private void _TestCors()
-    {
     }
 
     /// <summary>
@@ -225,15 +219,15 @@ namespace Northwoods.Go
       var manager = Diagram._ImageManager;
       // Cache hit: Pictures with the same source share one ImageElement and the image is fetched
       // only once.
-      if (!manager.PictureMap.TryGetValue(uri, out var xhr))
+      if (!manager.PictureMap.TryGetValue(uri, out var element))
       {
-        xhr = new ImageElement(uri, null);
+        element = new ImageElement(uri, null);
         // The element is cached before the fetch starts, so a second Picture asking for the same
         // uri during loading gets the same element and does not start another fetch.
-        manager.PictureMap[uri] = xhr;
-        manager.GetImageForURI(uri, xhr);
+        manager.PictureMap[uri] = element;
+        manager.GetImageForURI(uri, element);
       }
-      this.Element = xhr;
+      this.Element = element;
     }
 
     /// <summary>

@@ -276,7 +276,7 @@ namespace Northwoods.Go.Tools
             var cell = opts.GridSnapCellSize;
             if (!(cell.Width > 0) || !(cell.Height > 0) || !cell.IsReal()) cell = DefaultGridCellSize;
             var origin = opts.GridSnapOrigin;
-            if (!origin.IsReal()) origin = new Point(0, 0);
+            if (!origin.IsReal()) origin = Point._Origin;
             var spot = opts.GridSnapCellSpot;
             if (!spot.IsSpot()) spot = Spot.TopLeft;
             // the spot's point in the part, relative to the part's location
