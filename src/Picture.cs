@@ -50,12 +50,6 @@ namespace Northwoods.Go
 
 
     [Undocumented]
-    protected override void CloneProtected(GraphObject c)
-    {
-      base.CloneProtected(c);
-    }
-
-    [Undocumented]
     public override string ToString()
     {
       return "Picture(" + this.Source + ")#" + this.GetHashCode();

@@ -28,12 +28,6 @@ namespace Northwoods.Go
 
     public Placeholder() : base() { }
 
-    [Undocumented]
-    protected override void CloneProtected(GraphObject c)
-    {
-      base.CloneProtected(c);
-    }
-
     private protected override bool ContainsProtected(Point p)
     {
       // A Placeholder with no Background is never hit by point tests, so the clicks go to the
